@@ -173,7 +173,7 @@ public partial class AddEnquiryEndStatusMaster : System.Web.UI.Page
         {
             lbl_message.Text = "";
             GridViewRow row = gv_end_status_details.Rows[e.RowIndex];
-            Label lbl_status_id = (Label)row.Cells[0].FindControl("lbl_status_id");
+            Label lbl_status_id = (Label)row.Cells[0].FindControl("lbl_status_id1");
             TextBox txtupdate_evt_dues = (TextBox)row.Cells[0].FindControl("txt_status_desc");
             DropDownList ddl_end_status_down =  (DropDownList)row.Cells[0].FindControl("ddltitle11");
             string str = "update tb_Enquiry_end_status set status_desc=@status_desc,Status_Name=@Status_Name ,Status_value=@Status_value where status_id=@status_id and user_id=@user_id";

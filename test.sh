@@ -7,7 +7,7 @@ dotnet build "$ROOT/stubs/SqlServer/SqlServer.csproj" -c Release -v q -nologo
 dotnet build "$ROOT/src/Project_Monitor.csproj" -v q -nologo
 dotnet build "$ROOT/tests/Project_Monitor.Tests.csproj" -v q -nologo
 
-WORK="$(mktemp -d)"
+WORK="$(mktemp -d)"; chmod 755 "$WORK"
 cp -r "$ROOT/src" "$WORK/site"
 export SKIP_BUILD=1 SITE_DIR="$WORK/site" DB_FILE="$WORK/test.db" RUN_DIR="$WORK/run" \
        SITE_PORT="${TEST_SITE_PORT:-18080}" FASTCGI_PORT="${TEST_FASTCGI_PORT:-19000}" SQL_PORT="${TEST_SQL_PORT:-11433}"
@@ -20,7 +20,7 @@ for _ in $(seq 1 600); do
     kill -0 "$RUN" 2>/dev/null || { cat "$WORK/run.log"; exit 1; }
     sleep 0.5
 done
-export SITE_URL="http://127.0.0.1:$SITE_PORT/"
+export SITE_URL="http://127.0.0.1:$SITE_PORT/" SQL_PORT
 set +e
 dotnet test "$ROOT/tests/Project_Monitor.Tests.csproj" --no-build -nologo "$@"
 status=$?

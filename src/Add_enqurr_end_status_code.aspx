@@ -38,7 +38,13 @@
                 <ItemTemplate><%# Eval("status_desc") %></ItemTemplate>
                 <EditItemTemplate><asp:TextBox ID="txt_status_desc" runat="server" Text='<%# Eval("status_desc") %>'></asp:TextBox></EditItemTemplate>
             </asp:TemplateField>
-            <asp:CommandField ShowEditButton="true" />
+            <asp:TemplateField>
+                <ItemTemplate><asp:LinkButton ID="lnkEdit" runat="server" Text="Edit" CommandName="Edit"></asp:LinkButton></ItemTemplate>
+                <EditItemTemplate>
+                    <asp:LinkButton ID="lnkUpdate" runat="server" Text="Update" CommandName="Update"></asp:LinkButton>
+                    <asp:LinkButton ID="lnkCancel" runat="server" Text="Cancel" CommandName="Cancel"></asp:LinkButton>
+                </EditItemTemplate>
+            </asp:TemplateField>
             <asp:TemplateField>
                 <ItemTemplate><asp:LinkButton ID="lnkDelete" runat="server" Text="Delete" CommandArgument='<%# Eval("status_id") %>' OnClick="lnkDelete_Click"></asp:LinkButton></ItemTemplate>
             </asp:TemplateField>

@@ -589,6 +589,191 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page, System.Web.Sessio
         }
     }
 
+    /// <summary>Clears the Excel import's result messages.</summary>
+    public void clear_labes()
+    {
+        lbl_count_date_format_wrong.Text = "";
+        lblDeletedCompulasory.Text = "";
+        lblExcelError.Text = "";
+        lbl_product_delete.Text = "";
+        lbl_duplicate_msg.Text = "";
+        lbl_insert_count.Text = "";
+        lblCustDeleted.Text = "";
+    }
+
+    /// <summary>
+    /// Deletes the rows of an enquiry/quotation temp table that lack a compulsory value (customer,
+    /// product, model, state, district), as delete_blank_row_leads does for temp_leads.
+    /// </summary>
+    public void delete_blank_row(string table_name)
+    {
+        try
+        {
+            int deleted = dbconnect.ExecuteNonQuery("delete from " + table_name + " where Cust_name is null or Product_name is null or model_name is null or state is null or district is null");
+            lblDeletedCompulasory.Text = deleted > 0 ? "- <b>" + deleted + "</b> Number(s) of rows deleted as they do not have values in compulsory fields which are given above" : "";
+            lblDeletedCompulasory.Visible = true;
+        }
+        catch (Exception ex)
+        {
+            ErrorLog.write(ex);
+        }
+    }
+
+    /// <summary>
+    /// Inserts the rows of an enquiry (type 1), quotation (2) or enquiry+quotation (3) sheet, as
+    /// insert_data_aspertype_leads does for leads. A row whose customer is not in CustomerMaster,
+    /// whose product and model are not in ProductMaster or whose date cannot be read is counted and
+    /// left out; one entered already counts as a duplicate. Every other row becomes an enquiry
+    /// and/or a quotation (SpEnquiryMaster_premium) with its product line and its employees.
+    /// </summary>
+    public void insert_data_aspertype(string temp_tables_qry, int type)
+    {
+        try
+        {
+            string row_status = type == 1 ? "Enquiry" : "Quotation";
+            foreach (DataRow dr in dbconnect.getData(temp_tables_qry).Rows)
+            {
+                string cust = excel_text(dr, "Cust_name"), product = excel_text(dr, "Product_name"), model = excel_text(dr, "model_name");
+                string number = excel_text(dr, type == 1 ? "enq_no" : "quota_no");
+                DataTable customer = dbconnect.getData("select CID from CustomerMaster where user_id=@user_id and CrName=@CrName", new SqlParameter("@user_id", user_id), new SqlParameter("@CrName", cust));
+                DataTable products = dbconnect.getData("select PID, [Product Group Name] as pg from ProductMaster where user_id=@user_id and Product_Name=@Product_Name and [Model Name]=@Model_Name",
+                    new SqlParameter("@user_id", user_id), new SqlParameter("@Product_Name", product), new SqlParameter("@Model_Name", model));
+                DateTime enq_date = DateTime.MinValue, quota_date = DateTime.MinValue;
+                if (customer.Rows.Count == 0)
+                {
+                    cust_delete_count++;
+                    cust_deleteed_list += "<br/>- " + cust;
+                }
+                else if (products.Rows.Count == 0)
+                {
+                    product_delete++;
+                    product_delete_list += (product_delete_list == "" ? "" : "<br/>&nbsp;&nbsp;&nbsp;-&nbsp;") + product + " (" + model + ")";
+                }
+                else if ((type != 2 && !excel_date(dr["enq_date"], out enq_date)) || (type != 1 && !excel_date(dr["quota_date"], out quota_date)))
+                {
+                    count_date_null_formatcheck++;
+                }
+                else if (dbconnect.getData("select Rowid from EnquiryMaster where user_id=@user_id and status=@status and CName=@CName and PrName=@PrName and ModelName=@ModelName and enq_quo_no=@enq_quo_no and e_q_delete=0",
+                    new SqlParameter("@user_id", user_id), new SqlParameter("@status", row_status), new SqlParameter("@CName", cust), new SqlParameter("@PrName", product),
+                    new SqlParameter("@ModelName", model), new SqlParameter("@enq_quo_no", number)).Rows.Count > 0)
+                {
+                    duplicat_count++;
+                }
+                else
+                {
+                    string CID = customer.Rows[0]["CID"].ToString();
+                    if (type == 1)
+                    {
+                        excel_insert_row(dr, "Enquiry", CID, products.Rows[0], enq_date, "", number, excel_text(dr, "enq_ref"), "0");
+                    }
+                    else
+                    {
+                        // As a quotation entered by hand, it closes the enquiry it came from.
+                        string close = "Qtn.-No.:" + number + " - " + quota_date.ToString("dd/MM/yyyy");
+                        string enq_rowid = type == 3 ? excel_insert_row(dr, "Enquiry", CID, products.Rows[0], enq_date, "", "", excel_text(dr, "enq_ref"), "0") : "0";
+                        excel_insert_row(dr, "Quotation", CID, products.Rows[0], quota_date, excel_text(dr, "Enquiry_no"), number, excel_text(dr, "quota_ref"), enq_rowid);
+                        if (type == 3) { update_quotation_ref_to_enquiry_close(enq_rowid, close); }
+                        else { check_enquiry_no_exist_or_not(excel_text(dr, "Enquiry_no"), close); }
+                    }
+                    enquiry_insert_count++;
+                }
+            }
+        }
+        catch (Exception ex)
+        {
+            ErrorLog.write(ex);
+        }
+    }
+
+    static string excel_text(DataRow dr, string column)
+    {
+        return dr.Table.Columns.Contains(column) ? dr[column].ToString().Trim() : "";
+    }
+
+    static bool excel_date(object value, out DateTime date)
+    {
+        if (value is DateTime) { date = (DateTime)value; return true; }
+        return DateTime.TryParseExact(value.ToString().Trim(), new[] { "dd/MM/yyyy", "d/M/yyyy", "dd-MM-yyyy", "d-M-yyyy", "dd-MMM-yyyy", "dd/MM/yyyy HH:mm:ss", "d/M/yyyy H:mm:ss" },
+            System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out date);
+    }
+
+    /// <summary>Inserts one enquiry or quotation of a sheet row with its line and employees; returns its Rowid.</summary>
+    string excel_insert_row(DataRow dr, string row_status, string CID, DataRow product, DateTime date, string enquiry_no, string number, string reference, string convert_ref_id)
+    {
+        string emp_codes = excel_text(dr, "EMP_code"), emp_names = "";
+        DataTable emps = dbconnect.getData("select EName, EID, ECode from EmployeeMaster where user_id=@user_id and ','+@codes+',' like '%,'+ECode+',%'",
+            new SqlParameter("@user_id", user_id), new SqlParameter("@codes", emp_codes.Replace(" ", "")));
+        foreach (DataRow emp in emps.Rows)
+        {
+            emp_names += (emp_names == "" ? "" : ", ") + emp["EName"];
+        }
+        int qty = Convert.ToInt32(Convert.ToDecimal("0" + excel_text(dr, "qty")));
+        decimal value = Convert.ToDecimal("0" + excel_text(dr, "value"));
+        using (SqlConnection connection = dbconnect.getConnection())
+        {
+            SqlCommand cmd = new SqlCommand("SpEnquiryMaster_premium", connection);
+            cmd.CommandType = CommandType.StoredProcedure;
+            cmd.Parameters.AddWithValue("@CID", Convert.ToInt32(CID));
+            cmd.Parameters.AddWithValue("@CName", excel_text(dr, "Cust_name"));
+            cmd.Parameters.AddWithValue("@PName", excel_text(dr, "Person_name"));
+            cmd.Parameters.AddWithValue("@PMobile_No", excel_text(dr, "PMobile_No"));
+            cmd.Parameters.AddWithValue("@PEmail_id", excel_text(dr, "PEmail_id"));
+            cmd.Parameters.AddWithValue("@CrState", excel_text(dr, "state"));
+            cmd.Parameters.AddWithValue("@district", excel_text(dr, "district"));
+            cmd.Parameters.AddWithValue("@CContact", excel_text(dr, "PEmail_id") + "," + excel_text(dr, "PMobile_No"));
+            cmd.Parameters.AddWithValue("@PGName", product["pg"].ToString());
+            cmd.Parameters.AddWithValue("@PrName", excel_text(dr, "Product_name"));
+            cmd.Parameters.AddWithValue("@ModelName", excel_text(dr, "model_name"));
+            cmd.Parameters.Add("@quantity", SqlDbType.BigInt).Value = qty;
+            cmd.Parameters.AddWithValue("@quotation_enquiry_no", enquiry_no);
+            cmd.Parameters.AddWithValue("@EnquiredDate", date.ToString("dd/MM/yyyy"));
+            cmd.Parameters.AddWithValue("@enq_quo_no", number);
+            cmd.Parameters.AddWithValue("@enquiry_quotation_date", excel_text(dr, "enquiry_date"));
+            cmd.Parameters.AddWithValue("@reference", reference);
+            cmd.Parameters.AddWithValue("@status", row_status);
+            cmd.Parameters.Add("@value", SqlDbType.Decimal).Value = value;
+            cmd.Parameters.Add("@PID", SqlDbType.Int).Value = product["PID"];
+            cmd.Parameters.Add("@EID", SqlDbType.Int).Value = EID;
+            cmd.Parameters.Add("@user_id", SqlDbType.VarChar).Value = user_id;
+            cmd.Parameters.AddWithValue("@enq_grade", excel_text(dr, "enq_grade"));
+            cmd.Parameters.AddWithValue("@EMP_code", emp_codes);
+            cmd.Parameters.AddWithValue("@Product_Desc", "");
+            cmd.Parameters.AddWithValue("@followup_date", excel_text(dr, "follow_up_date"));
+            cmd.Parameters.Add("@discount", SqlDbType.Decimal).Value = 0;
+            cmd.Parameters.Add("@price", SqlDbType.Decimal).Value = qty > 0 ? value / qty : value;
+            cmd.Parameters.AddWithValue("@pdf_url", "");
+            cmd.Parameters.AddWithValue("@EmpName", emp_names);
+            cmd.Parameters.Add("@convert_ref_id", SqlDbType.BigInt).Value = Convert.ToInt64(convert_ref_id);
+            cmd.Parameters.AddWithValue("@Remarks", excel_text(dr, "Remarks"));
+            cmd.Parameters.Add("@result", SqlDbType.BigInt).Direction = ParameterDirection.Output;
+            connection.Open();
+            cmd.ExecuteNonQuery();
+            string rowid = cmd.Parameters["@result"].Value.ToString();
+            SqlCommand line = new SqlCommand("INSERT INTO Enquiry_quotation_mul_item (qty,price,total,pid,product_desc_mul,user_id,cid,en_quo_id,discount) VALUES (@qty,@price,@total,@pid,'',@user_id,@cid,@en_quo_id,0)", connection);
+            line.Parameters.AddWithValue("@qty", qty);
+            line.Parameters.AddWithValue("@price", qty > 0 ? value / qty : value);
+            line.Parameters.AddWithValue("@total", value);
+            line.Parameters.AddWithValue("@pid", product["PID"]);
+            line.Parameters.AddWithValue("@user_id", user_id);
+            line.Parameters.AddWithValue("@cid", Convert.ToInt32(CID));
+            line.Parameters.AddWithValue("@en_quo_id", Convert.ToInt64(rowid));
+            line.ExecuteNonQuery();
+            foreach (DataRow emp in emps.Rows)
+            {
+                SqlCommand cmdmul = new SqlCommand("Sp_Add_Multiple_Ecode", connection);
+                cmdmul.CommandType = CommandType.StoredProcedure;
+                cmdmul.Parameters.Add("@Rowid", SqlDbType.Int).Value = Convert.ToInt32(rowid);
+                cmdmul.Parameters.Add("@Status", SqlDbType.VarChar).Value = row_status;
+                cmdmul.Parameters.Add("@EID", SqlDbType.Int).Value = emp["EID"];
+                cmdmul.Parameters.Add("@ECode", SqlDbType.VarChar).Value = emp["ECode"];
+                cmdmul.Parameters.Add("@User_id", SqlDbType.Int).Value = user_id;
+                cmdmul.Parameters.Add("@sendflag", SqlDbType.Int).Value = EID == emp["EID"].ToString() ? 0 : 1;
+                cmdmul.ExecuteNonQuery();
+            }
+            return rowid;
+        }
+    }
+
     private void Import_To_Grid(string FilePath, string Extension, string isHDR)
     {
         try

@@ -6,9 +6,6 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Linq;
-using iTextSharp.text.pdf;
-using iTextSharp.text;
-using iTextSharp.text.xml;
 using System.Net.Mail;
 public partial class Admin_EnquiryMaster : System.Web.UI.Page
 {

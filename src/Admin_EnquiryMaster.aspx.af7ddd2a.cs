@@ -14,8 +14,6 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page
     /// Instance fields start fresh on each request, because Web Forms builds a new page object per
     /// request.
     /// </summary>
-    int user_id;
-    static string[] state;
     /// <summary>
     /// These import file settings are also static and application-wide.
     /// </summary>

@@ -1,4 +1,3 @@
-using CKEditor.NET;
 using System;
 using System.Text;
 using System.Data;

@@ -11,22 +11,17 @@ using System.Web.UI.WebControls.WebParts;
 using System.Data;
 using System.Data.SqlClient;
 using AjaxControlToolkit;
-using Excel = Microsoft.Office.Interop.Excel;
 using System.Web.UI.DataVisualization.Charting;
 public partial class Admin_EnquiryMaster : System.Web.UI.Page
 {
     string cs = ConfigurationManager.ConnectionStrings["dbcon"].ConnectionString.ToString();
     SqlConnection conn;
-    public SqlDataAdapter adt;
-    public DataTable dt;
     public DataTable dt_check;
     public SqlCommand cmd;
     public SqlDataReader dr;
-    public string EID;
     public string person_name, mobile_no, address, city, state, subject, emailid, state_zone, city_zone, fax, contper_post_new, contper_telno_new, contper_mobileno_new, contper_Email_new, cont_per_name_new, compcontmail2;
     public int b;
     public string leadgridno;
-    public string status;
     public int sendflag;
     public int CustCount;
     public string Gradecolor;
@@ -37,13 +32,11 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page
     string[] convert_field;
     string[] column_sale_model;
     int FillColumn = 0;
-    public int item, PID;
-    public string Type;
+    public int item;
     string Fromcust;
     string Tocust;
     string ordama;
     string checkList;
-    string ModelName;
     string imei_No;
     string desc;
     string Format;
@@ -60,7 +53,7 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page
     string Group_name;
     string Group_id;
     int user_id, cust_grp_ID, cust_ID, Proid, total_rows;
-    int quantity, DealExist, CityExistwise, ProdGrpCount;
+    int DealExist, CityExistwise, ProdGrpCount;
     DateTime date;
     public string triggervalue;
     public string variabledeal;
@@ -317,6 +310,7 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page
             else
             {
                 user_id = Convert.ToInt32(Session["User_id"].ToString());
+                Type = "A";
                 bindcust();
             }
             // The "show" views run on every request, postbacks included. Each request resets the

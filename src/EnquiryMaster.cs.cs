@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Data.SqlClient;
-using System.Linq.Dynamic;
 
 using System.Web;
 using System.Web.Security;
@@ -36,7 +35,6 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page
     string EMP_code = "";
     string person_id = "";
     Convert_date_format convertdate = new Convert_date_format();
-    Enquiry_customer_list ecl = new Enquiry_customer_list();
     string product_names = "";
     New_Area_master_domestic new_area = new New_Area_master_domestic();
     string input_Quotation = "";

@@ -241,7 +241,7 @@ public partial class html_MainStagewiseProgress : System.Web.UI.Page
 
           int Mainstage_id=System.Convert.ToInt32(ddl_projectmain_stage.SelectedValue.ToString());
 
-          string multiestagedates = "select substage_id from Project_Sub_stages where Mainstage_ID=" + Mainstage_id;
+          string multiestagedates = "select substage_id from Project_Sub_stages where Mainstage_ID=" + Mainstage_id + " and substage_id=" + sub_stage_id;
             dt = new DataTable();
             dt = dbconnect.getData(multiestagedates);
             int int_sub_stage;

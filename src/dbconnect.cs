@@ -10,11 +10,12 @@ public static class dbconnect
         return new SqlConnection(ConfigurationManager.ConnectionStrings["Project_monitorConnectionString"].ConnectionString);
     }
 
-    public static DataTable getData(string sql)
+    public static DataTable getData(string sql, params SqlParameter[] parameters)
     {
         DataTable dt = new DataTable();
         using (SqlDataAdapter da = new SqlDataAdapter(sql, getConnection()))
         {
+            da.SelectCommand.Parameters.AddRange(parameters);
             da.Fill(dt);
         }
         return dt;

@@ -57,11 +57,11 @@ public sealed class Site : IDisposable
         return m.Success ? WebUtility.HtmlDecode(m.Groups[1].Value) : idOrName;
     }
 
-    /// <summary>The text of the element with this id (tags stripped).</summary>
+    /// <summary>The text of the element with this id (tags stripped, white space folded).</summary>
     public string Text(string id)
     {
         var m = Regex.Match(Html, "<(\\w+)[^>]*id=\"" + Regex.Escape(id) + "\"[^>]*>(.*?)</\\1>", RegexOptions.Singleline);
-        return m.Success ? WebUtility.HtmlDecode(Regex.Replace(m.Groups[2].Value, "<[^>]+>", " ")).Trim() : "";
+        return m.Success ? Regex.Replace(WebUtility.HtmlDecode(Regex.Replace(m.Groups[2].Value, "<[^>]+>", " ")), "\\s+", " ").Trim() : "";
     }
 
     public async Task<HttpResponseMessage> Send(HttpRequestMessage request) => await http.SendAsync(request);

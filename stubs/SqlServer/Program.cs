@@ -5,7 +5,7 @@
 //   --port   TCP port (default 1433, or the environment variable SQLSERVER_PORT)
 //   --db     SQLite file (default Project_Monitor.db in the current folder)
 //   --schema, --data  T-SQL scripts (GO-separated) run in that order when the SQLite file is new.
-// Prints "listening on 127.0.0.1:PORT" once ready and runs until killed.
+// Prints "listening on 127.0.0.1:PORT" once ready and runs until killed. SQLSERVER_TRACE=1 logs each request to stderr.
 using System;
 using System.Globalization;
 using System.IO;

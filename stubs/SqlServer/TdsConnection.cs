@@ -73,6 +73,8 @@ namespace SqlServerStandIn
         }
 
         static string ServerName => Environment.MachineName;
+        static readonly bool Trace = Environment.GetEnvironmentVariable("SQLSERVER_TRACE") == "1";
+        void Log(string what) { if (Trace) Console.Error.WriteLine($"spid {spid}: {what}"); }
 
         // ---- packets ----
 
@@ -203,6 +205,7 @@ namespace SqlServerStandIn
         {
             int p = SkipAllHeaders(d);
             string sql = Encoding.Unicode.GetString(d, p, d.Length - p);
+            Log("batch: " + sql);
             var sink = new TdsSink(reply, null, ServerName);
             Match m;
             if ((m = BulkMetaQuery.Match(sql)).Success) BulkMetadata(m.Groups[1].Value, sink);
@@ -256,6 +259,7 @@ namespace SqlServerStandIn
                 bool more = !r.Eof;
                 if (more) r.U8(); // batch separator
                 more = more && !r.Eof;
+                if (Trace) Log("rpc " + proc + " " + string.Join(", ", ps.Select(x => $"{x.Name} {x.Kind}({x.Length}){(x.IsOutput ? " OUTPUT" : "")} = {x.Value ?? "NULL"}")));
                 var sink = new TdsSink(reply, proc, ServerName, ps);
                 CallProcedure(proc, ps, sink);
                 sink.Finish(more);
@@ -357,6 +361,7 @@ namespace SqlServerStandIn
                     else if (token == 0xFD) break; // DONE
                     else throw new InvalidDataException($"unexpected token 0x{token:X2} in BULKLOAD");
                 }
+                Log($"bulk load: {rows.Count} rows into {bulkTable} ({string.Join(", ", names)})");
                 string table = BareName(bulkTable ?? throw new InvalidDataException("BULKLOAD without insert bulk"));
                 Execute(sink, () => { S.BulkInsert(table, names, rows); sink.RowCount(rows.Count); });
             }

@@ -2,6 +2,7 @@
 // DONE tokens are held back one step, so that each gets DONE_MORE when anything follows it.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace SqlServerStandIn
 {
@@ -41,9 +42,15 @@ namespace SqlServerStandIn
         public void ResultSet(IReadOnlyList<ColumnInfo> columns, IEnumerable<object?[]> rows)
         {
             FlushPending();
+            var list = rows as IList<object?[]> ?? rows.ToList();
+            var cols = columns.ToArray();
+            for (int i = 0; i < cols.Length; i++) // a NULL in a column said NOT NULL: send the column as nullable
+                if (!cols[i].Nullable && list.Any(r => i >= r.Length || r[i] == null || r[i] is DBNull))
+                    cols[i] = new ColumnInfo { Name = cols[i].Name, Kind = cols[i].Kind, Length = cols[i].Length, Precision = cols[i].Precision, Scale = cols[i].Scale };
+            columns = cols;
             WriteColMetadata(W, columns);
             long n = 0;
-            foreach (var row in rows)
+            foreach (var row in list)
             {
                 W.U8(0xD1); // ROW
                 for (int i = 0; i < columns.Count; i++) TdsTypes.WriteValue(W, columns[i], i < row.Length ? row[i] : null);

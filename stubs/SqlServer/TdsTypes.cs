@@ -200,20 +200,22 @@ namespace SqlServerStandIn
 
         // ---- writing what the server sends ----
 
-        /// <summary>The wire type for a column: type byte and max length (0xFFFF means PLP for the var types).</summary>
+        /// <summary>The wire type for a column: type byte and max length (0xFFFF means PLP for the var types).
+        /// As SQL Server does, NOT NULL numbers and datetimes go as fixed-length types (the client reads them so).</summary>
         static (byte type, int len) Wire(ColumnInfo c)
         {
             int n = c.Length;
+            bool f = !c.Nullable;
             switch (c.Kind)
             {
-                case SqlKind.Int: return (0x26, 4);
-                case SqlKind.BigInt: return (0x26, 8);
-                case SqlKind.SmallInt: return (0x26, 2);
-                case SqlKind.TinyInt: return (0x26, 1);
-                case SqlKind.Bit: return (0x68, 1);
-                case SqlKind.Float: return (0x6D, 8);
-                case SqlKind.Money: return (0x6E, 8);
-                case SqlKind.DateTime: return (0x6F, 8);
+                case SqlKind.Int: return (f ? (byte)0x38 : (byte)0x26, 4);
+                case SqlKind.BigInt: return (f ? (byte)0x7F : (byte)0x26, 8);
+                case SqlKind.SmallInt: return (f ? (byte)0x34 : (byte)0x26, 2);
+                case SqlKind.TinyInt: return (f ? (byte)0x30 : (byte)0x26, 1);
+                case SqlKind.Bit: return (f ? (byte)0x32 : (byte)0x68, 1);
+                case SqlKind.Float: return (f ? (byte)0x3E : (byte)0x6D, 8);
+                case SqlKind.Money: return (f ? (byte)0x3C : (byte)0x6E, 8);
+                case SqlKind.DateTime: return (f ? (byte)0x3D : (byte)0x6F, 8);
                 case SqlKind.Date: return (0x28, 3);
                 case SqlKind.UniqueIdentifier: return (0x24, 16);
                 case SqlKind.Decimal: return (0x6A, 17);
@@ -240,7 +242,7 @@ namespace SqlServerStandIn
             w.U8(t);
             switch (t)
             {
-                case 0x28: break;
+                case 0x28: case 0x30: case 0x32: case 0x34: case 0x38: case 0x7F: case 0x3E: case 0x3C: case 0x3D: break;
                 case 0x6A: { var (p, s) = DecimalShape(c); w.U8(len); w.U8(p); w.U8(s); break; }
                 case 0xE7: case 0xEF: case 0xA7: case 0xAF: w.U16(len); w.Raw(Collation); break;
                 case 0xA5: w.U16(len); break;
@@ -265,15 +267,17 @@ namespace SqlServerStandIn
                 w.I32(0);
                 return;
             }
-            if (v == null) { w.U8(0); return; }
-            w.U8(len);
+            bool isFixed = t is 0x30 or 0x32 or 0x34 or 0x38 or 0x7F or 0x3E or 0x3C or 0x3D;
+            if (v == null && !isFixed) { w.U8(0); return; }
+            if (!isFixed) w.U8(len);
+            v ??= 0; // a NULL in a NOT NULL column: TdsSink makes such columns nullable first
             switch (t)
             {
-                case 0x26: { long x = Convert.ToInt64(v, inv); for (int i = 0; i < len; i++) w.U8((int)(x >> (8 * i))); break; }
-                case 0x68: w.U8(Convert.ToBoolean(v, inv) ? 1 : 0); break;
-                case 0x6D: w.I64(BitConverter.DoubleToInt64Bits(Convert.ToDouble(v, inv))); break;
-                case 0x6E: { long m = (long)Math.Round(Convert.ToDecimal(v, inv) * 10000m, MidpointRounding.AwayFromZero); w.I32((int)(m >> 32)); w.I32((int)m); break; }
-                case 0x6F:
+                case 0x26: case 0x30: case 0x34: case 0x38: case 0x7F: { long x = Convert.ToInt64(v, inv); for (int i = 0; i < len; i++) w.U8((int)(x >> (8 * i))); break; }
+                case 0x68: case 0x32: w.U8(Convert.ToBoolean(v, inv) ? 1 : 0); break;
+                case 0x6D: case 0x3E: w.I64(BitConverter.DoubleToInt64Bits(Convert.ToDouble(v, inv))); break;
+                case 0x6E: case 0x3C: { long m = (long)Math.Round(Convert.ToDecimal(v, inv) * 10000m, MidpointRounding.AwayFromZero); w.I32((int)(m >> 32)); w.I32((int)m); break; }
+                case 0x6F: case 0x3D:
                     {
                         var d = AsDateTime(v);
                         int days = (d.Date - Base1900).Days;

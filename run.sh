@@ -11,6 +11,7 @@ SITE_DIR="$(realpath "${SITE_DIR:-$ROOT/src}")"
 DB_FILE="${DB_FILE:-$ROOT/var/Project_Monitor.db}"; RUN_DIR="${RUN_DIR:-$ROOT/var/run}"
 mkdir -p "$RUN_DIR" "$(dirname "$DB_FILE")"
 RUN_DIR="$(realpath "$RUN_DIR")"
+mkdir -p "$SITE_DIR/App_Data"   # web.config's FolderPath: where the Excel import keeps the uploaded file
 
 if [ "${SKIP_BUILD:-}" != 1 ]; then
     dotnet build "$ROOT/stubs/SqlServer/SqlServer.csproj" -c Release -v q -nologo

@@ -6,8 +6,12 @@ VALUES (1, 'Ravi Kumar', 'E002', 'ravi', 'ravi', 'E001', 'E', 'ravi@example.com'
 INSERT INTO EmployeeMaster (user_id, EName, ECode, EUname, EPwd, ESentTo, Type, EEmail, EMobile)
 VALUES (1, 'Sita Rao', 'E003', 'sita', 'sita', 'E001', 'E', 'sita@example.com', '9000000003')
 GO
+-- The clients are the domestic customers of CustomerMaster under the same CIDs and names (the enquiry
+-- page lists ClientMaster and looks persons, area and city up by that CID).
+INSERT INTO ClientMaster (user_id, CName) VALUES (1, 'Sunrise Industries')
+INSERT INTO ClientMaster (user_id, CName) VALUES (1, 'Deccan Engineering')
 INSERT INTO ClientMaster (user_id, CName) VALUES (1, 'Western Builders')
-INSERT INTO Project_master (user_id, PName, project_status, projectmanager_id, c_id) VALUES (1, 'Water Plant', 1, 2, 1)
+INSERT INTO Project_master (user_id, PName, project_status, projectmanager_id, c_id) VALUES (1, 'Water Plant', 1, 2, 3)
 INSERT INTO ProjectMain_stages (user_id, prid, Mainstage_name, per_days_percentages, mainstage_progress_percentages) VALUES (1, 1, 'Design', 40, 30)
 INSERT INTO ProjectMain_stages (user_id, prid, Mainstage_name, per_days_percentages, mainstage_progress_percentages) VALUES (1, 1, 'Construction', 60, 15)
 INSERT INTO mainstage_per_cost (mainstage_id, prid, mainstage_percentage, mainstage_cost) VALUES (1, 1, 40, 400000)
@@ -66,10 +70,12 @@ INSERT INTO Cities (DistrictId, CityName) VALUES (4, 'Ahmedabad')
 GO
 INSERT INTO CustomerMaster (user_id, CrName, CrArea, CrState, CrCity, RegionStatus) VALUES (1, 'Sunrise Industries', 'West', 'Maharashtra', 'Pune', 0)
 INSERT INTO CustomerMaster (user_id, CrName, CrArea, CrState, CrCity, RegionStatus) VALUES (1, 'Deccan Engineering', 'South', 'Karnataka', 'Bengaluru', 0)
+INSERT INTO CustomerMaster (user_id, CrName, CrArea, CrState, CrCity, RegionStatus) VALUES (1, 'Western Builders', 'West', 'Maharashtra', 'Mumbai', 0)
 INSERT INTO CustomerMaster (user_id, CrName, CrArea, CrState, CrCity, RegionStatus) VALUES (1, 'Gulf Traders LLC', '', '', 'Dubai', 1)
 INSERT INTO PersonMaster (user_id, CID, CrPName, CrPMob, CrPEmail) VALUES (1, 1, 'Anil Mehta', '9800000001', 'anil@sunrise.example')
 INSERT INTO PersonMaster (user_id, CID, CrPName, CrPMob, CrPEmail) VALUES (1, 2, 'Kavya Rao', '9800000002', 'kavya@deccan.example')
-INSERT INTO PersonMaster (user_id, CID, CrPName, CrPMob, CrPEmail) VALUES (1, 3, 'Omar Haddad', '971500000003', 'omar@gulf.example')
+INSERT INTO PersonMaster (user_id, CID, CrPName, CrPMob, CrPEmail) VALUES (1, 3, 'Nitin Shah', '9800000004', 'nitin@western.example')
+INSERT INTO PersonMaster (user_id, CID, CrPName, CrPMob, CrPEmail) VALUES (1, 4, 'Omar Haddad', '971500000003', 'omar@gulf.example')
 INSERT INTO ProductMaster (user_id, [Product Group Name], Product_Name, [Model Name]) VALUES (1, 'Pumps', 'Centrifugal Pump', 'CP-100')
 INSERT INTO ProductMaster (user_id, [Product Group Name], Product_Name, [Model Name]) VALUES (1, 'Pumps', 'Centrifugal Pump', 'CP-200')
 INSERT INTO ProductMaster (user_id, [Product Group Name], Product_Name, [Model Name]) VALUES (1, 'Valves', 'Gate Valve', 'GV-50')
@@ -109,4 +115,19 @@ INSERT INTO tb_enquiry_quotation_lead_follwup (Enq_quo_lead_id, disccuss_points,
 SELECT Rowid, 'Sent the catalogue', PName, '2019-07-04', 1 FROM EnquiryMaster WHERE enq_quo_no = 'ENQ-1'
 INSERT INTO tb_enquiry_quotation_lead_follwup (Enq_quo_lead_id, disccuss_points, Cust_person_name, followup_date, followup_eid)
 SELECT Rowid, 'Discussed the price', PName, '2019-07-06', 1 FROM EnquiryMaster WHERE enq_quo_no = 'QTN-1'
+GO
+-- Enquiry page: enquiries and quotations: an enquiry and a quotation of a customer not yet in the customer
+-- master (CID 0), a quotation with its PDF and its revision, and an enquiry of a second company (user_id 6,
+-- whose lists offer the proforma invoice)
+INSERT INTO EnquiryMaster (user_id, status, CID, CName, PName, PMobile_No, CrState, district, Quantity, PrName, PGName, ModelName, value, EnquiredDate, enq_quo_no, enq_quo_date, enq_grade, EMP_code, EmpName)
+VALUES (1, 'Enquiry', 0, 'City Hospital', 'Meera Joshi', '9800000005', 'Gujarat', 'Ahmedabad', 1, 'Gate Valve', 'Valves', 'GV-50', 15000, '2018-03-12', 'ENQ-H1', '2018-03-12', 'Cold', 'E002', 'Ravi Kumar')
+INSERT INTO EnquiryMaster (user_id, status, CID, CName, PName, PMobile_No, CrState, district, Quantity, PrName, PGName, ModelName, value, EnquiredDate, enq_quo_no, enq_quo_date, enq_grade, EMP_code, EmpName)
+VALUES (1, 'Quotation', 0, 'City Hospital', 'Meera Joshi', '9800000005', 'Gujarat', 'Ahmedabad', 1, 'Gate Valve', 'Valves', 'GV-50', 15000, '2018-03-14', 'QTN-H1', '2018-03-14', 'Cold', 'E002', 'Ravi Kumar')
+INSERT INTO EnquiryMaster (user_id, status, CID, CName, PName, CrState, district, Quantity, PrName, PGName, ModelName, value, EnquiredDate, enq_quo_no, enq_quo_date, EMP_code, EmpName, pdf_url)
+VALUES (1, 'Quotation', 1, 'Sunrise Industries', 'Anil Mehta', 'Maharashtra', 'Pune', 1, 'Centrifugal Pump', 'Pumps', 'CP-200', 120000, '2006-06-05', 'QTN-R1', '2006-06-05', 'E001', 'Admin User', 'pdf/QTN-R1.pdf')
+INSERT INTO EnquiryMaster (user_id, status, CID, CName, PName, CrState, district, Quantity, PrName, PGName, ModelName, value, EnquiredDate, enq_quo_no, enq_quo_date, EMP_code, EmpName, pdf_url, revise_quo_id)
+SELECT 1, 'Quotation', 1, 'Sunrise Industries', 'Anil Mehta', 'Maharashtra', 'Pune', 1, 'Centrifugal Pump', 'Pumps', 'CP-200', 110000, '2006-06-20', 'QTN-R1-1', '2006-06-20', 'E001', 'Admin User', 'pdf/QTN-R1-1.pdf', Rowid
+FROM EnquiryMaster WHERE enq_quo_no = 'QTN-R1'
+INSERT INTO EnquiryMaster (user_id, status, CID, CName, PName, CrState, district, Quantity, PrName, ModelName, value, EnquiredDate, enq_quo_no, enq_quo_date)
+VALUES (6, 'Enquiry', 0, 'Harbour Works', 'Joseph Dias', 'Goa', 'Panaji', 1, 'Crane', 'HC-1', 500000, '2019-07-10', 'ENQ-6', '2019-07-10')
 GO

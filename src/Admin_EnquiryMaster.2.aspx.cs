@@ -602,14 +602,16 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page, System.Web.Sessio
     }
 
     /// <summary>
-    /// Deletes the rows of an enquiry/quotation temp table that lack a compulsory value (customer,
-    /// product, model, state, district), as delete_blank_row_leads does for temp_leads.
+    /// Deletes the rows of an enquiry/quotation temp table that lack a compulsory value of lbl_compulsory_enq_quo
+    /// (customer, state, person, model, quantity, amount, employee code; dates are checked on insert),
+    /// as delete_blank_row_leads does for temp_leads.
     /// </summary>
     public void delete_blank_row(string table_name)
     {
         try
         {
-            int deleted = dbconnect.ExecuteNonQuery("delete from " + table_name + " where Cust_name is null or Product_name is null or model_name is null or state is null or district is null");
+            int deleted = dbconnect.ExecuteNonQuery("delete from " + table_name + " where Cust_name is null or state is null or Person_name is null or model_name is null or qty is null or value is null"
+                + (table_name == "Temp_enquiry_quotation" ? "" : " or EMP_code is null"));
             lblDeletedCompulasory.Text = deleted > 0 ? "- <b>" + deleted + "</b> Number(s) of rows deleted as they do not have values in compulsory fields which are given above" : "";
             lblDeletedCompulasory.Visible = true;
         }
@@ -693,7 +695,9 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page, System.Web.Sessio
     static bool excel_date(object value, out DateTime date)
     {
         if (value is DateTime) { date = (DateTime)value; return true; }
-        return DateTime.TryParseExact(value.ToString().Trim(), new[] { "dd/MM/yyyy", "d/M/yyyy", "dd-MM-yyyy", "d-M-yyyy", "dd-MMM-yyyy", "dd/MM/yyyy HH:mm:ss", "d/M/yyyy H:mm:ss" },
+        // A date cell reaches the temp table as SqlBulkCopy wrote it: the server culture's date and time ("G").
+        return DateTime.TryParseExact(value.ToString().Trim(), "G", System.Globalization.CultureInfo.CurrentCulture, System.Globalization.DateTimeStyles.None, out date)
+            || DateTime.TryParseExact(value.ToString().Trim(), new[] { "dd/MM/yyyy", "d/M/yyyy", "dd-MM-yyyy", "d-M-yyyy", "dd-MMM-yyyy" },
             System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out date);
     }
 

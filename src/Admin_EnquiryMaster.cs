@@ -459,7 +459,7 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page, System.Web.Sessio
                     string personName = "";
                     string place = "";
                     string status = "";
-                    string personId = "";
+                    string personId = "0";
 
                     DataTable enquiry = GetParameterizedData(
                         "select CID,CName,PName,district,status  from EnquiryMaster where user_id=@user_id and Rowid=@Rowid",

@@ -122,10 +122,10 @@ public class Employee_company_list
         return names;
     }
 
-    /// <summary>Adds the company's international customers (RegionStatus 1) below what the list holds.</summary>
+    /// <summary>The company's international customers (RegionStatus 1), with "-Select-" on top; values are CIDs.</summary>
     public void bind_international_customer_list(ListControl list, int user_id)
     {
-        bind_list(list, null, "CrName", "CID", "select CID, CrName from CustomerMaster where user_id=@user_id and RegionStatus=1 order by CrName",
+        bind_list(list, "-Select-", "CrName", "CID", "select CID, CrName from CustomerMaster where user_id=@user_id and RegionStatus=1 order by CrName",
             new SqlParameter("@user_id", user_id));
     }
 
@@ -149,7 +149,7 @@ public class Employee_company_list
             DataTable emp = dbconnect.getData("select EID from EmployeeMaster where user_id=@user_id and ECode=@ECode",
                 new SqlParameter("@user_id", user_id), new SqlParameter("@ECode", (object)ecode ?? DBNull.Value));
             string EID = emp.Rows.Count > 0 ? emp.Rows[0]["EID"].ToString() : null;
-            string editdate1 = Convert.ToDateTime(date).ToString("MM/dd/yyyy");
+            string editdate1 = Convert.ToDateTime(date, System.Globalization.CultureInfo.GetCultureInfo("en-GB")).ToString("MM/dd/yyyy"); // typed day first, as the page's other dates
             SqlCommand cmd = new SqlCommand("SpTourPlanMaster", cn);
             cmd.CommandType = CommandType.StoredProcedure;
             cmd.Parameters.Add("@TP_Date", SqlDbType.VarChar).Value = date;

@@ -911,7 +911,7 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page
                                 total = total - discount_per;
                                 string total2 = total.ToString("#.##");
                                 dr_gv_add_multiple_product["Column3"] = total2;
-                                dr_gv_add_multiple_product["Column6"] = txt_mul_pro_discount.Text;
+                                dr_gv_add_multiple_product["Column7"] = txt_mul_pro_discount.Text;
                                 if (chkBoxRows_delete.Checked)
                                 {
                                     dr_gv_add_multiple_product["product_delete"] = "1";

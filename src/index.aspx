@@ -24,9 +24,9 @@
     <p>User_id (company) <input name="User_id" value="1" /></p>
     <p>EID (employee) <input name="EID" value="1" /></p>
     <p>RowId <input name="RowId" value="1" /></p>
-    <p>summary_from_date <input name="summary_from_date" value="" /></p>
-    <p>summary_to_date <input name="summary_to_date" value="" /></p>
-    <p>search_Type <input name="search_Type" value="" /></p>
+    <p>summary_from_date (dd/mm/yyyy, for the report links of the dashboard) <input name="summary_from_date" value="" /></p>
+    <p>summary_to_date (dd/mm/yyyy) <input name="summary_to_date" value="" /></p>
+    <p>search_Type (Customer, Employee, City or State filter by search_value; All: no filter) <input name="search_Type" value="All" /></p>
     <p>search_value <input name="search_value" value="" /></p>
     <p>Page <asp:TextBox ID="txtPage" runat="server" Text="Admin/EnquiryMaster.aspx?type=Leads" /></p>
     <asp:Button ID="btnSignIn" runat="server" Text="Sign in" OnClick="btnSignIn_Click" />

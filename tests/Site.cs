@@ -37,14 +37,25 @@ public sealed class Site : IDisposable
         return await Read(r);
     }
 
-    /// <summary>Posts the current form back; a button's name, or an __EVENTTARGET for links and AutoPostBack controls.</summary>
-    public async Task<string> Post(string? button = null, string? eventTarget = null, string eventArgument = "")
+    /// <summary>Posts the current form back; a button's name, or an __EVENTTARGET for links and AutoPostBack controls;
+    /// <paramref name="more"/> adds repeated fields (further options chosen in a multiple-selection list).</summary>
+    public async Task<string> Post(string? button = null, string? eventTarget = null, string eventArgument = "", params (string Name, string Value)[] more)
     {
         var fields = new Dictionary<string, string>(Form);
         if (button != null) fields[button] = "x";
         if (eventTarget != null) { fields["__EVENTTARGET"] = eventTarget; fields["__EVENTARGUMENT"] = eventArgument; }
-        var r = await http.PostAsync(Url, new FormUrlEncodedContent(fields));
+        var r = await http.PostAsync(Url, new FormUrlEncodedContent(fields.Concat(more.Select(m => KeyValuePair.Create(NameOf(m.Name), m.Value)))));
         return await Read(r);
+    }
+
+    /// <summary>Posts the form back as multipart/form-data with a button and a file (none if content is null) in a file input.</summary>
+    public async Task<string> PostFile(string button, string fileInput, string fileName, byte[]? content)
+    {
+        var body = new MultipartFormDataContent();
+        foreach (var kv in Form) body.Add(new StringContent(kv.Value), kv.Key);
+        body.Add(new StringContent("x"), button);
+        if (content != null) body.Add(new ByteArrayContent(content), NameOf(fileInput), fileName);
+        return await Read(await http.PostAsync(Url, body));
     }
 
     /// <summary>Sets a control's value by its id or name (a.b$c or its id a_b_c).</summary>
@@ -84,7 +95,7 @@ public sealed class Site : IDisposable
             string tag = m.Value, name = Attr(tag, "name"), type = Attr(tag, "type").ToLowerInvariant();
             if (name == "" || type is "submit" or "button" or "image" or "file") continue;
             if (type is "checkbox" or "radio" && !tag.Contains("checked")) continue;
-            form[name] = Attr(tag, "value");
+            form[name] = type is "checkbox" or "radio" && !tag.Contains(" value=") ? "on" : Attr(tag, "value"); // as a browser sends it
         }
         foreach (Match m in Regex.Matches(html, "<select[^>]*name=\"([^\"]+)\"[^>]*>(.*?)</select>", RegexOptions.Singleline))
         {

@@ -196,7 +196,19 @@
             Customer <asp:DropDownList ID="ddlCrName" runat="server" AppendDataBoundItems="true" AutoPostBack="true" OnSelectedIndexChanged="ddlCrName_SelectedIndexChanged" />
             <asp:LinkButton ID="lnkNewCust" runat="server" Text="New customer" />
             <asp:LinkButton ID="lnkNewCustClose" runat="server" Text="Close" OnClick="lnkNewCustClose_Click" />
-            Person <asp:DropDownList ID="ddlPersonName" runat="server" />
+            Person <asp:DropDownList ID="ddlPersonName" runat="server" onchange="personChosen(this)" />
+            <script type="text/javascript">
+                // The submit reads the chosen person from hf_person_id / hf_person_name; mobile and e-mail come from bind_person_list.
+                function personChosen(list) {
+                    document.getElementById('hf_person_id').value = list.value;
+                    document.getElementById('hf_person_name').value = list.selectedIndex > 0 ? list.options[list.selectedIndex].text : '';
+                    var x = new XMLHttpRequest();
+                    x.open('POST', 'EnquiryMaster.aspx/bind_person_list');
+                    x.setRequestHeader('Content-Type', 'application/json; charset=utf-8');
+                    x.onload = function () { var p = JSON.parse(x.responseText).d[0] || {}; document.getElementById('txtMob').value = p.mobile_No || ''; document.getElementById('txtemailidp').value = p.Email_id || ''; };
+                    x.send(JSON.stringify({ _CID_val: list.value, userid: document.getElementById('hf_user_id').value }));
+                }
+            </script>
             New person <asp:TextBox ID="txtperNm" runat="server" />
             <asp:RequiredFieldValidator ID="RequiredFieldValidator_Person_Name" runat="server" ControlToValidate="txtperNm" Enabled="false" ValidationGroup="enq" ErrorMessage="Enter the person's name." />
             Mobile <asp:TextBox ID="txtMob" runat="server" />
@@ -340,7 +352,7 @@
             </asp:TemplateField>
             <asp:TemplateField HeaderText="Employee">
                 <ItemTemplate><%# Eval("EmpName") %></ItemTemplate>
-                <EditItemTemplate><asp:Label ID="lbl_employee_code_val_lead" runat="server" Text='<%# Eval("EMP_code") %>' Visible="false" /><asp:CheckBoxList ID="ddl_lead_employee_update" runat="server" /></EditItemTemplate>
+                <EditItemTemplate><asp:Label ID="lbl_employee_code_val_lead" runat="server" Text='<%# Eval("EMP_code") %>' Visible="false" /><asp:CheckBoxList ID="ddl_lead_employee_update" runat="server" ClientIDMode="AutoID" /></EditItemTemplate>
             </asp:TemplateField>
             <asp:CommandField ShowEditButton="true" />
             <asp:TemplateField>
@@ -349,6 +361,8 @@
                     <asp:LinkButton ID="lnk_convert_lead_to_order" runat="server" Text="Order" CommandArgument='<%# Eval("Rowid") %>' OnClick="lnk_convert_lead_to_order_Click" />
                     <asp:LinkButton ID="lnkleadclose1" runat="server" Text="Close" CommandArgument='<%# Eval("Rowid") %>' OnClick="lnkleadclose1_Click1" />
                     <asp:LinkButton ID="lnkDelete_lead" runat="server" Text="Delete" CommandArgument='<%# Eval("Rowid") %>' OnClick="lnkDelete_lead_Click" />
+                    <a href="#" onclick="return followups('Lead', '<%# Eval("Rowid") %>')">Follow-ups</a>
+                    <a href="#" onclick="return remark('<%# Eval("Rowid") %>')">Remark</a>
                 </ItemTemplate>
             </asp:TemplateField>
         </Columns>
@@ -436,7 +450,7 @@
             <asp:TemplateField HeaderText="Date"><ItemTemplate><%# Eval("EnquiredDate11") %> <asp:Label ID="lbl_enq_quo_id" runat="server" Text='<%# Eval("enq_quo_no") %>' /></ItemTemplate></asp:TemplateField>
             <asp:TemplateField HeaderText="Employee">
                 <ItemTemplate><%# Eval("EmpName") %></ItemTemplate>
-                <EditItemTemplate><asp:Label ID="lbl_employee_code_val" runat="server" Text='<%# Eval("EMP_code") %>' Visible="false" /><asp:CheckBoxList ID="ddl_enquiry_employee_update" runat="server" /></EditItemTemplate>
+                <EditItemTemplate><asp:Label ID="lbl_employee_code_val" runat="server" Text='<%# Eval("EMP_code") %>' Visible="false" /><asp:CheckBoxList ID="ddl_enquiry_employee_update" runat="server" ClientIDMode="AutoID" /></EditItemTemplate>
             </asp:TemplateField>
             <asp:CommandField ShowEditButton="true" />
             <asp:TemplateField>
@@ -448,6 +462,10 @@
                     <asp:LinkButton ID="lnk_create_proforma_invoice_enquiry" runat="server" Text="Proforma invoice" CommandArgument='<%# Eval("Rowid") %>' OnClick="lnk_create_proforma_invoice_Click" />
                     <asp:LinkButton ID="lnkCustomer_Name_enquiry" runat="server" Text="Add to customers" CommandName="Enquiry" CommandArgument='<%# Eval("Rowid") %>' OnClick="lnk_add_customer_master_Click" />
                     <asp:LinkButton ID="lnkclose1" runat="server" Text="Close" CommandArgument='<%# Eval("Rowid") %>' OnClick="lnkclose1_Click" />
+                    <a href="#" onclick="return followups('Enquiry', '<%# Eval("Rowid") %>')">Follow-ups</a>
+                    <a href="#" onclick="return products('<%# Eval("Rowid") %>')">Products</a>
+                    <a href="#" onclick="return persons('<%# Eval("CID") %>')">Persons</a>
+                    <a href="#" onclick="return mobiles('<%# Eval("Rowid") %>')">Mobiles</a>
                 </ItemTemplate>
             </asp:TemplateField>
         </Columns>
@@ -525,7 +543,7 @@
             </asp:TemplateField>
             <asp:TemplateField HeaderText="Employee">
                 <ItemTemplate><%# Eval("EmpName") %></ItemTemplate>
-                <EditItemTemplate><asp:CheckBoxList ID="ddl_quotation_employee_update" runat="server" /></EditItemTemplate>
+                <EditItemTemplate><asp:CheckBoxList ID="ddl_quotation_employee_update" runat="server" ClientIDMode="AutoID" /></EditItemTemplate>
             </asp:TemplateField>
             <asp:CommandField ShowEditButton="true" />
             <asp:TemplateField>
@@ -533,6 +551,12 @@
                     <asp:LinkButton ID="lnk_Revise_Quotation" runat="server" Text="Revise" CommandArgument='<%# Eval("Rowid") %>' OnClick="lnk_Revise_Quotation_Click" />
                     <asp:LinkButton ID="lnk_convert_Quotation_to_order" runat="server" Text="Order" CommandArgument='<%# Eval("Rowid") %>' OnClick="lnk_convert_Quotation_to_order_Click" />
                     <asp:LinkButton ID="lnkclose" runat="server" Text="Close" CommandArgument='<%# Eval("Rowid") %>' OnClick="lnkclose_Click" />
+                    <a href="#" onclick="return followups('Quotation', '<%# Eval("Rowid") %>')">Follow-ups</a>
+                    <a href="#" onclick="return products('<%# Eval("Rowid") %>')">Products</a>
+                    <a href="#" onclick="return budgetary('<%# Eval("Rowid") %>')">Budgetary offer</a>
+                    <a href="#" onclick="return persons('<%# Eval("cid") %>')">Persons</a>
+                    <a href="#" onclick="return mobiles('<%# Eval("Rowid") %>')">Mobiles</a>
+                    <a href="#" onclick="return employees('<%# Eval("Rowid") %>')">Employees</a>
                 </ItemTemplate>
             </asp:TemplateField>
         </Columns>
@@ -572,6 +596,134 @@
     <asp:Label ID="lblInsert" runat="server" />
 </asp:Panel>
 <ajaxToolkit:ModalPopupExtender ID="mp1" runat="server" PopupControlID="pnl_new_product" />
+
+<%-- Page methods: the row links of the lists open this panel; the script posts JSON ({parameter: value}) to
+     EnquiryMaster.aspx/<method> and shows the answer ({"d": a DataSet's XML, an array, or "0" after a save}). --%>
+<div id="pm_panel" hidden>
+    <b id="pm_title"></b> <a href="#" onclick="pm_get('pm_panel').hidden = true; return false;">Close</a>
+    <div id="pm_out"></div>
+    <div id="pm_followup" hidden>
+        Discussion points <textarea id="pm_points"></textarea>
+        Person <input id="pm_person" />
+        Next follow-up date <input id="pm_next" type="date" />
+        <input type="button" value="Save follow-up" onclick="addFollowup()" />
+    </div>
+    <div id="pm_assign" hidden>
+        <select id="pm_employees" multiple></select>
+        <input type="button" value="Assign" onclick="assignEmployees()" />
+    </div>
+</div>
+<script type="text/javascript">
+    var row = {};   // the record the panel shows: kind (Lead, Enquiry, Quotation) and Rowid
+    function pm_get(id) { return document.getElementById(id); }
+    function user() { return pm_get('hf_user_id').value; }
+    function pm(method, args, done) {
+        var x = new XMLHttpRequest();
+        x.open('POST', 'EnquiryMaster.aspx/' + method);
+        x.setRequestHeader('Content-Type', 'application/json; charset=utf-8');
+        x.onload = function () { done(x.status == 200 ? JSON.parse(x.responseText).d : [{ error: x.status + ' ' + x.statusText }]); };
+        x.send(JSON.stringify(args));
+        return false;
+    }
+    // The rows of an answer, each as {column: text}: a DataSet's XML has one element per row, an array one object.
+    function rows(d) {
+        if (typeof d != 'string') return d;
+        var list = [], doc = new DOMParser().parseFromString(d, 'text/xml');
+        for (var r = doc.documentElement.firstElementChild; r; r = r.nextElementSibling) {
+            var o = {};
+            for (var c = r.firstElementChild; c; c = c.nextElementSibling) o[c.tagName] = c.textContent;
+            list.push(o);
+        }
+        return list;
+    }
+    function show(heading, d, link) {
+        var div = pm_get('pm_out').appendChild(document.createElement('div')), list = rows(d);
+        div.appendChild(document.createElement('b')).textContent = heading + (list.length ? '' : ': none');
+        list.forEach(function (o) {
+            var li = div.appendChild(document.createElement('li'));
+            li.textContent = Object.keys(o).filter(function (k) { return k != '__type'; }).map(function (k) { return o[k]; }).join(' | ') + ' ';
+            if (link) {
+                var a = li.appendChild(document.createElement('a'));
+                a.href = '#'; a.textContent = link.text; a.onclick = function () { return link.go(o); };
+            }
+        });
+    }
+    function openPanel(kind, id, title) {
+        row = { kind: kind, id: id };
+        pm_get('pm_title').textContent = kind + ' ' + id + ': ' + title;
+        pm_get('pm_out').innerHTML = '';
+        pm_get('pm_followup').hidden = pm_get('pm_assign').hidden = true;
+        pm_get('pm_panel').hidden = false;
+    }
+    function followups(kind, id) {
+        openPanel(kind, id, 'follow-ups');
+        pm_get('pm_followup').hidden = false;
+        if (kind == 'Lead') pm('bind_Lead_follow_up_list_val', { enq_quot_lead: id }, function (d) { show('Follow-ups', d); });
+        if (kind == 'Enquiry') {
+            pm('bind_Enquiry_follow_up', { enq_quot_lead: id }, function (d) { show('Follow-ups', d); });
+            pm('bind_Lead_follow_up', { enq_quot_lead: id, userid: user() }, function (d) { show('Follow-ups of the lead it came from', d); });
+        }
+        if (kind == 'Quotation') {
+            pm('bind_Quotation_follow_up', { enq_quot_lead: id }, function (d) { show('Follow-ups', d); });
+            pm('bind_Enquiry_convert_follow_up', { enq_quot_lead: id, userid: user() }, function (d) { show('Follow-ups of the enquiry it came from', d); });
+        }
+        return false;
+    }
+    function addFollowup() {
+        pm('Add_Follow_up_updates', { Disccusspoints: pm_get('pm_points').value, Person_name: pm_get('pm_person').value, enq_quot_id: row.id,
+            EID: pm_get('hf_employee_id').value, FollowupDate: pm_get('pm_next').value, userid: user() }, function () {
+            pm_get('pm_points').value = pm_get('pm_person').value = pm_get('pm_next').value = '';
+            followups(row.kind, row.id);
+        });
+    }
+    function remark(id) {
+        openPanel('Lead', id, 'remark');
+        return pm('Show_Remark', { Rowid: id, user_id: user() }, function (d) { show('Remark', d); });
+    }
+    function products(id) {
+        openPanel('Record', id, 'product lines');
+        return pm('bind_enq_quot_product_details', { enq_quot_id: id, userid: user() }, function (d) {
+            show('Product lines', d, { text: 'Models', go: function (o) { return models(o.pid); } });
+        });
+    }
+    function budgetary(id) {
+        openPanel('Quotation', id, 'budgetary offer');
+        return pm('bind_enq_quot_product_detailsBudgetary_Offer', { enq_quot_id: id }, function (d) {
+            show('Budgetary offer items', d, { text: 'Models', go: function (o) { return models(o.pid); } });
+        });
+    }
+    function models(pid) {
+        return pm('bind_Product_model_name_list', { PID: pid }, function (d) { show('Models of the product', d); });
+    }
+    function persons(cid) {
+        openPanel('Customer', cid, 'persons');
+        return pm('bind_customer_person_list', { _CID_val: cid, userid: user() }, function (d) {
+            show('Persons', d, { text: 'Details', go: function (o) { return person(String(o.Person_id)); } });
+        });
+    }
+    function person(id) {
+        return pm('bind_person_list', { _CID_val: id, userid: user() }, function (d) { show('Person ' + id, d); });
+    }
+    function mobiles(id) {
+        openPanel('Record', id, 'mobile numbers');
+        return pm('find_person_mobile_no', { CID: id, user_id: user() }, function (d) { show("Mobile numbers of the customer's persons", d); });
+    }
+    function employees(id) {
+        openPanel('Quotation', id, 'employees');
+        pm_get('pm_assign').hidden = false;
+        return pm('Getmployeelist', { userid: user() }, function (d) {
+            var list = pm_get('pm_employees');
+            list.innerHTML = '';
+            rows(d).forEach(function (o) { list.add(new Option(o.EName + ' (' + o.ECode + ')', o.ECode)); });
+        });
+    }
+    function assignEmployees() {
+        var codes = [].filter.call(pm_get('pm_employees').options, function (o) { return o.selected; }).map(function (o) { return o.value; });
+        pm('update_quotation_assign_employee_list', { enq_quot_id: row.id, _EmpCode: codes.join(','), userid: user() }, function () {
+            show('Assigned', [{ codes: codes.join(', ') }]);
+        });
+    }
+</script>
 </form>
 </body>
 </html>

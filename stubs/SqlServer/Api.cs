@@ -22,7 +22,7 @@ namespace SqlServerStandIn
         public string Name = "";      // with the leading @
         public SqlKind Kind = SqlKind.NVarChar;
         public object? Value;         // null or DBNull for NULL; .NET values: int, long, short, byte, bool, decimal, double, string, DateTime, Guid, byte[]
-        public bool IsOutput;
+        public bool IsOutput, IsDefault; // IsDefault: sent with the DEFAULT flag (the client's Value was null)
         public int Length; public byte Precision, Scale;
     }
 

@@ -234,7 +234,7 @@ namespace SqlServerStandIn
                 var pname = SplitName(name)[^1];
                 if (pname.Equals("sp_executesql", StringComparison.OrdinalIgnoreCase)) { ExecuteSql(parameters, sink); return; }
                 var def = Eng.Procs.TryGetValue(pname, out var d) ? d : throw new TSqlException(2812, $"Could not find stored procedure '{pname}'.");
-                var args = parameters.Select(p => (Name: (string?)(p.Name.Length > 0 ? ParamName(p.Name) : null), V: Val.FromNet(p.Value), T: (TT?)TT.FromParam(p), Out: p.IsOutput, Default: false)).ToList();
+                var args = parameters.Select(p => (Name: (string?)(p.Name.Length > 0 ? ParamName(p.Name) : null), V: Val.FromNet(p.Value), T: (TT?)TT.FromParam(p), Out: p.IsOutput, Default: p.IsDefault)).ToList();
                 int status = CallProc(def, args, out var outs);
                 foreach (var (k, v, t) in outs) sink.ReturnValue(OutParam(parameters[k], v, t));
                 sink.ReturnStatus(status);

@@ -252,7 +252,7 @@ namespace SqlServerStandIn
                     ps.Add(new Param
                     {
                         Name = name.Length == 0 ? "" : name.StartsWith("@") ? name : "@" + name,
-                        Kind = ti.Kind, Value = v, IsOutput = (status & 1) != 0,
+                        Kind = ti.Kind, Value = v, IsOutput = (status & 1) != 0, IsDefault = (status & 2) != 0,
                         Length = ti.Length, Precision = ti.Prec, Scale = ti.Scale,
                     });
                 }
@@ -272,8 +272,10 @@ namespace SqlServerStandIn
             string Text(int i) => i < ps.Count ? Convert.ToString(ps[i].Value) ?? "" : "";
             switch (bare.ToLowerInvariant())
             {
-                case "sp_executesql": // @stmt, @params, then the values
-                    Execute(sink, () => S.ExecuteBatch(Text(0), ps.Skip(2).ToList(), sink));
+                case "sp_executesql": // @stmt, @params, then the values (none may be DEFAULT: the declarations have no defaults)
+                    if (ps.Skip(2).FirstOrDefault(x => x.IsDefault) is { } missing)
+                        sink.Error(8178, 16, $"The parameterized query '({Text(1)}){Text(0)}' expects the parameter '{missing.Name}', which was not supplied.");
+                    else Execute(sink, () => S.ExecuteBatch(Text(0), ps.Skip(2).ToList(), sink));
                     break;
                 case "sp_prepexec": // @handle OUTPUT, @params, @stmt, values
                 case "sp_prepare":  // @handle OUTPUT, @params, @stmt, @options

@@ -702,23 +702,13 @@ GO
 CREATE PROCEDURE sp_select_enq_quot_multiple_items
     @en_quo_id bigint
 AS
-BEGIN
-    SET NOCOUNT ON
-    SELECT p.Product_Name, p.[Model Name] AS modelname, i.pid, i.product_desc_mul, i.qty, i.price, i.total, i.discount
-    FROM Enquiry_quotation_mul_item i LEFT JOIN ProductMaster p ON p.PID = i.pid
-    WHERE i.en_quo_id = @en_quo_id ORDER BY i.item_id
-END
+    EXEC sp_select_enq_multiple_items @en_quo_id
 GO
 -- The items of a budgetary offer: the quotation's product lines.
 CREATE PROCEDURE sp_select_Budgetary_Offer_items
     @quotation_id bigint
 AS
-BEGIN
-    SET NOCOUNT ON
-    SELECT p.Product_Name, p.[Model Name] AS modelname, i.pid, i.product_desc_mul, i.qty, i.price, i.total, i.discount
-    FROM Enquiry_quotation_mul_item i LEFT JOIN ProductMaster p ON p.PID = i.pid
-    WHERE i.en_quo_id = @quotation_id ORDER BY i.item_id
-END
+    EXEC sp_select_enq_multiple_items @quotation_id
 GO
 -- The one product of a record that has no product lines, from its own columns.
 CREATE PROCEDURE sp_select_single_item_details

@@ -22,7 +22,8 @@ for _ in $(seq 1 600); do
 done
 export SITE_URL="http://127.0.0.1:$SITE_PORT/" SQL_PORT
 set +e
-dotnet test "$ROOT/tests/Project_Monitor.Tests.csproj" --no-build -nologo "$@"
-status=$?
+dotnet test "$ROOT/tests/Project_Monitor.Tests.csproj" --no-build -nologo "$@" | tee "$WORK/test.log"
+status=${PIPESTATUS[0]}
+sed -n -E 's/.*Failed: +([0-9]+), Passed: +([0-9]+).*/\2 passed, \1 failed/p' "$WORK/test.log"
 [ $status -eq 0 ] || { echo "--- run.log"; cat "$WORK/run.log"; echo "--- site errors"; cat "$WORK/site/App_Data/ErrorLog.txt" 2>/dev/null | tail -50; }
 exit $status

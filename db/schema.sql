@@ -916,7 +916,7 @@ GO
 -- period that is not deleted; "pending for follow-up" only the open ones.
 CREATE PROCEDURE sp_select_leads_summary_wise_data
     @user_id int, @date_from varchar(20) = '', @date_to varchar(20) = '', @City varchar(100) = '', @emp_id bigint = 0,
-    @state varchar(100) = '', @cust_id bigint = 0
+    @state varchar(100) = '', @cust_id bigint = 0, @open_only bit = 0
 AS
 BEGIN
     SET NOCOUNT ON
@@ -926,7 +926,8 @@ BEGIN
     SELECT e.Rowid, e.CName, e.PName, CONVERT(varchar(10), e.EnquiredDate, 103) AS EnquiredDate, e.CrState, e.district, e.mobile,
            e.sub, e.email, e.EnquiredDate AS en_date, e.EMP_code, e.EmpName, e.enq_grade, e.Remarks
     FROM EnquiryMaster e
-    WHERE e.user_id = @user_id AND e.status = 'Lead' AND e.e_q_delete = 0 AND e.EnquiredDate >= @from AND e.EnquiredDate < @to
+    WHERE e.user_id = @user_id AND e.status = 'Lead' AND e.e_q_delete = 0 AND (@open_only = 0 OR e.e_q_close = 0)
+      AND e.EnquiredDate >= @from AND e.EnquiredDate < @to
       AND (ISNULL(@City, '') = '' OR e.district = @City) AND (ISNULL(@state, '') = '' OR e.CrState = @state)
       AND (ISNULL(@cust_id, 0) = 0 OR e.CID = @cust_id)
       AND (ISNULL(@emp_id, 0) = 0 OR e.Rowid IN (SELECT a.Rowid FROM Add_Multiple_ECode a WHERE a.EID = @emp_id))
@@ -937,25 +938,12 @@ CREATE PROCEDURE sp_select_leads_pending_for_followup
     @user_id int, @date_from varchar(20) = '', @date_to varchar(20) = '', @City varchar(100) = '', @emp_id bigint = 0,
     @state varchar(100) = '', @cust_id bigint = 0
 AS
-BEGIN
-    SET NOCOUNT ON
-    DECLARE @from datetime, @to datetime
-    IF ISNULL(@date_from, '') = '' SET @from = CONVERT(datetime, '01/01/1900', 103) ELSE SET @from = CONVERT(datetime, @date_from, 103)
-    IF ISNULL(@date_to, '') = '' SET @to = CONVERT(datetime, '01/01/3000', 103) ELSE SET @to = DATEADD(day, 1, CONVERT(datetime, @date_to, 103))
-    SELECT e.Rowid, e.CName, e.PName, CONVERT(varchar(10), e.EnquiredDate, 103) AS EnquiredDate, e.CrState, e.district, e.mobile,
-           e.sub, e.email, e.EnquiredDate AS en_date, e.EMP_code, e.EmpName, e.enq_grade, e.Remarks
-    FROM EnquiryMaster e
-    WHERE e.user_id = @user_id AND e.status = 'Lead' AND e.e_q_delete = 0 AND e.e_q_close = 0
-      AND e.EnquiredDate >= @from AND e.EnquiredDate < @to
-      AND (ISNULL(@City, '') = '' OR e.district = @City) AND (ISNULL(@state, '') = '' OR e.CrState = @state)
-      AND (ISNULL(@cust_id, 0) = 0 OR e.CID = @cust_id)
-      AND (ISNULL(@emp_id, 0) = 0 OR e.Rowid IN (SELECT a.Rowid FROM Add_Multiple_ECode a WHERE a.EID = @emp_id))
-    ORDER BY e.EnquiredDate DESC, e.Rowid DESC
-END
+    EXEC sp_select_leads_summary_wise_data @user_id = @user_id, @date_from = @date_from, @date_to = @date_to, @City = @City, @emp_id = @emp_id,
+        @state = @state, @cust_id = @cust_id, @open_only = 1
 GO
 CREATE PROCEDURE sp_select_enquiry_Generated_summary_wise_data
     @user_id int, @date_from varchar(20) = '', @date_to varchar(20) = '', @City varchar(100) = '', @emp_id bigint = 0,
-    @state varchar(100) = '', @cust_id bigint = 0
+    @state varchar(100) = '', @cust_id bigint = 0, @open_only bit = 0
 AS
 BEGIN
     SET NOCOUNT ON
@@ -966,7 +954,8 @@ BEGIN
            [dbo].[ufsFormat](e.EnquiredDate, 'dd Mmm yyyy') AS EnquiredDate11, e.reference, e.value, e.enq_quo_no, e.district, e.leads,
            e.EnquiredDate AS em_date, e.CID, e.enq_grade, e.EmpName, e.Product_Desc, e.EMP_code
     FROM EnquiryMaster e
-    WHERE e.user_id = @user_id AND e.status = 'Enquiry' AND e.e_q_delete = 0 AND e.EnquiredDate >= @from AND e.EnquiredDate < @to
+    WHERE e.user_id = @user_id AND e.status = 'Enquiry' AND e.e_q_delete = 0 AND (@open_only = 0 OR e.e_q_close = 0)
+      AND e.EnquiredDate >= @from AND e.EnquiredDate < @to
       AND (ISNULL(@City, '') = '' OR e.district = @City) AND (ISNULL(@state, '') = '' OR e.CrState = @state)
       AND (ISNULL(@cust_id, 0) = 0 OR e.CID = @cust_id)
       AND (ISNULL(@emp_id, 0) = 0 OR e.Rowid IN (SELECT a.Rowid FROM Add_Multiple_ECode a WHERE a.EID = @emp_id))
@@ -977,26 +966,12 @@ CREATE PROCEDURE sp_select_enquiry_pending_for_followup
     @user_id int, @date_from varchar(20) = '', @date_to varchar(20) = '', @City varchar(100) = '', @emp_id bigint = 0,
     @state varchar(100) = '', @cust_id bigint = 0
 AS
-BEGIN
-    SET NOCOUNT ON
-    DECLARE @from datetime, @to datetime
-    IF ISNULL(@date_from, '') = '' SET @from = CONVERT(datetime, '01/01/1900', 103) ELSE SET @from = CONVERT(datetime, @date_from, 103)
-    IF ISNULL(@date_to, '') = '' SET @to = CONVERT(datetime, '01/01/3000', 103) ELSE SET @to = DATEADD(day, 1, CONVERT(datetime, @date_to, 103))
-    SELECT e.Rowid, e.CName, e.PName, e.PMobile_No, e.PEmail_id, e.CrState, e.CContact, e.Quantity, e.PrName, e.PGName, e.ModelName,
-           [dbo].[ufsFormat](e.EnquiredDate, 'dd Mmm yyyy') AS EnquiredDate11, e.reference, e.value, e.enq_quo_no, e.district, e.leads,
-           e.EnquiredDate AS em_date, e.CID, e.enq_grade, e.EmpName, e.Product_Desc, e.EMP_code
-    FROM EnquiryMaster e
-    WHERE e.user_id = @user_id AND e.status = 'Enquiry' AND e.e_q_delete = 0 AND e.e_q_close = 0
-      AND e.EnquiredDate >= @from AND e.EnquiredDate < @to
-      AND (ISNULL(@City, '') = '' OR e.district = @City) AND (ISNULL(@state, '') = '' OR e.CrState = @state)
-      AND (ISNULL(@cust_id, 0) = 0 OR e.CID = @cust_id)
-      AND (ISNULL(@emp_id, 0) = 0 OR e.Rowid IN (SELECT a.Rowid FROM Add_Multiple_ECode a WHERE a.EID = @emp_id))
-    ORDER BY e.EnquiredDate DESC, e.Rowid DESC
-END
+    EXEC sp_select_enquiry_Generated_summary_wise_data @user_id = @user_id, @date_from = @date_from, @date_to = @date_to, @City = @City, @emp_id = @emp_id,
+        @state = @state, @cust_id = @cust_id, @open_only = 1
 GO
 CREATE PROCEDURE sp_select_quotation_sent_summary_wise_data
     @user_id int, @date_from varchar(20) = '', @date_to varchar(20) = '', @City varchar(100) = '', @emp_id bigint = 0,
-    @state varchar(100) = '', @cust_id bigint = 0
+    @state varchar(100) = '', @cust_id bigint = 0, @open_only bit = 0
 AS
 BEGIN
     SET NOCOUNT ON
@@ -1009,7 +984,8 @@ BEGIN
            e.quotation_enquiry_no, [dbo].[ufsFormat](e.EnquiredDate, 'dd Mmm yyyy') AS EnquiredDate11, e.enq_grade, e.EmpName,
            e.Product_Desc, e.EMP_code, e.pdf_url
     FROM EnquiryMaster e
-    WHERE e.user_id = @user_id AND e.status = 'Quotation' AND e.e_q_delete = 0 AND e.enq_quo_date >= @from AND e.enq_quo_date < @to
+    WHERE e.user_id = @user_id AND e.status = 'Quotation' AND e.e_q_delete = 0 AND (@open_only = 0 OR e.e_q_close = 0)
+      AND e.enq_quo_date >= @from AND e.enq_quo_date < @to
       AND (ISNULL(@City, '') = '' OR e.district = @City) AND (ISNULL(@state, '') = '' OR e.CrState = @state)
       AND (ISNULL(@cust_id, 0) = 0 OR e.CID = @cust_id)
       AND (ISNULL(@emp_id, 0) = 0 OR e.Rowid IN (SELECT a.Rowid FROM Add_Multiple_ECode a WHERE a.EID = @emp_id))
@@ -1020,22 +996,6 @@ CREATE PROCEDURE sp_select_quotation_pending_for_followup
     @user_id int, @date_from varchar(20) = '', @date_to varchar(20) = '', @City varchar(100) = '', @emp_id bigint = 0,
     @state varchar(100) = '', @cust_id bigint = 0
 AS
-BEGIN
-    SET NOCOUNT ON
-    DECLARE @from datetime, @to datetime
-    IF ISNULL(@date_from, '') = '' SET @from = CONVERT(datetime, '01/01/1900', 103) ELSE SET @from = CONVERT(datetime, @date_from, 103)
-    IF ISNULL(@date_to, '') = '' SET @to = CONVERT(datetime, '01/01/3000', 103) ELSE SET @to = DATEADD(day, 1, CONVERT(datetime, @date_to, 103))
-    SELECT e.Rowid, e.CName, e.PName, e.PMobile_No AS PMobile_NO, e.PEmail_id, e.CrState, e.CContact, e.Quantity, e.PrName, e.PGName,
-           e.ModelName, CONVERT(varchar(10), e.EnquiredDate, 103) AS EnquiredDate, e.reference, e.value, e.enq_quo_no, e.district,
-           [dbo].[ufsFormat](e.enq_quo_date, 'dd Mmm yyyy') AS enq_quo_date, e.enq_quo_date AS em_date, e.CID AS cid,
-           e.quotation_enquiry_no, [dbo].[ufsFormat](e.EnquiredDate, 'dd Mmm yyyy') AS EnquiredDate11, e.enq_grade, e.EmpName,
-           e.Product_Desc, e.EMP_code, e.pdf_url
-    FROM EnquiryMaster e
-    WHERE e.user_id = @user_id AND e.status = 'Quotation' AND e.e_q_delete = 0 AND e.e_q_close = 0
-      AND e.enq_quo_date >= @from AND e.enq_quo_date < @to
-      AND (ISNULL(@City, '') = '' OR e.district = @City) AND (ISNULL(@state, '') = '' OR e.CrState = @state)
-      AND (ISNULL(@cust_id, 0) = 0 OR e.CID = @cust_id)
-      AND (ISNULL(@emp_id, 0) = 0 OR e.Rowid IN (SELECT a.Rowid FROM Add_Multiple_ECode a WHERE a.EID = @emp_id))
-    ORDER BY e.enq_quo_date DESC, e.Rowid DESC
-END
+    EXEC sp_select_quotation_sent_summary_wise_data @user_id = @user_id, @date_from = @date_from, @date_to = @date_to, @City = @City, @emp_id = @emp_id,
+        @state = @state, @cust_id = @cust_id, @open_only = 1
 GO

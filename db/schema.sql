@@ -349,11 +349,7 @@ GO
 CREATE PROCEDURE sp_select_product_name_list
     @user_id bigint
 AS
-BEGIN
-    SET NOCOUNT ON
-    SELECT MIN(PID) AS PID, Product_Name FROM ProductMaster WHERE user_id = @user_id
-    GROUP BY Product_Name ORDER BY Product_Name
-END
+    EXEC sp_select_product_name_id @user_id
 GO
 CREATE PROCEDURE sp_select_area_name_list
     @MainRegion varchar(10)

@@ -29,8 +29,12 @@ VALUES (1, 2, 1, 20, '2019-07-02', 150, 'Lunch', 300, 'Bus to site', 0, '', 450)
 INSERT INTO Work_progress (user_id, Empid, substage_id, progress_percentages, add_date, daily_expenses_cost, daily_expenses_description,
     daily_travel_cost, daily_travel_description, daily_mtrl_cost, daily_mtrl_description, TotalExpenses)
 VALUES (1, 2, 1, 30, '2019-07-05', 200, 'Lunch', 250, 'Taxi', 1000, 'Paper rolls', 1450)
-INSERT INTO Work_progress (user_id, Empid, substage_id, progress_percentages, add_date) VALUES (1, 1, 2, 25, '2019-07-12')
-INSERT INTO Work_progress (user_id, Empid, substage_id, progress_percentages, add_date) VALUES (1, 1, 2, 35, '2019-07-14')
+INSERT INTO Work_progress (user_id, Empid, substage_id, progress_percentages, add_date, daily_expenses_cost, daily_expenses_description,
+    daily_travel_cost, daily_travel_description, daily_mtrl_cost, daily_mtrl_description, TotalExpenses)
+VALUES (1, 1, 2, 25, '2019-07-12', 0, '', 0, '', 0, '', 0)
+INSERT INTO Work_progress (user_id, Empid, substage_id, progress_percentages, add_date, daily_expenses_cost, daily_expenses_description,
+    daily_travel_cost, daily_travel_description, daily_mtrl_cost, daily_mtrl_description, TotalExpenses)
+VALUES (1, 1, 2, 35, '2019-07-14', 0, '', 0, '', 0, '', 0)
 INSERT INTO uploaddocuments (user_id, UploadedEID, DocumentName, FilePath) VALUES (1, 2, 'Site photo', '~/App_Data/site-photo.jpg')
 GO
 INSERT INTO Task_master (user_id, emp_id, task_desc, start_date, end_date, added_by_admin) VALUES (1, 1, 'Prepare the monthly report', '2019-07-01', '2019-07-05', 1)

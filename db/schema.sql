@@ -910,6 +910,7 @@ GO
 -- Dashboard summaries: the records of the period @date_from..@date_to (dd/mm/yyyy; '' = any) of one
 -- city, state, customer or employee ('' / 0 = any). "Generated"/"sent" lists every record of the
 -- period that is not deleted; "pending for follow-up" only the open ones.
+-- A lead keeps no customer id (CID 0), so leads match the customer by name.
 CREATE PROCEDURE sp_select_leads_summary_wise_data
     @user_id int, @date_from varchar(20) = '', @date_to varchar(20) = '', @City varchar(100) = '', @emp_id bigint = 0,
     @state varchar(100) = '', @cust_id bigint = 0, @open_only bit = 0
@@ -925,7 +926,7 @@ BEGIN
     WHERE e.user_id = @user_id AND e.status = 'Lead' AND e.e_q_delete = 0 AND (@open_only = 0 OR e.e_q_close = 0)
       AND e.EnquiredDate >= @from AND e.EnquiredDate < @to
       AND (ISNULL(@City, '') = '' OR e.district = @City) AND (ISNULL(@state, '') = '' OR e.CrState = @state)
-      AND (ISNULL(@cust_id, 0) = 0 OR e.CID = @cust_id)
+      AND (ISNULL(@cust_id, 0) = 0 OR e.CName = (SELECT c.CrName FROM CustomerMaster c WHERE c.CID = @cust_id))
       AND (ISNULL(@emp_id, 0) = 0 OR e.Rowid IN (SELECT a.Rowid FROM Add_Multiple_ECode a WHERE a.EID = @emp_id))
     ORDER BY e.EnquiredDate DESC, e.Rowid DESC
 END

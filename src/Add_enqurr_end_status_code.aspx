@@ -28,8 +28,8 @@
                 <ItemTemplate><%# Eval("Status_Name") %></ItemTemplate>
                 <EditItemTemplate>
                     <asp:DropDownList ID="ddltitle11" runat="server">
-                        <asp:ListItem Value="1">Enquiry/Quotation</asp:ListItem>
                         <asp:ListItem Value="2">Leads</asp:ListItem>
+                        <asp:ListItem Value="1">Enquiry/Quotation</asp:ListItem>
                         <asp:ListItem Value="5">Supply Order Monitoring</asp:ListItem>
                     </asp:DropDownList>
                 </EditItemTemplate>

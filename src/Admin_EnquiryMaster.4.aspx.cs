@@ -300,6 +300,7 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page
                 else
                 {
                     pnl_show_leads_grid.Visible = true;
+                    gv_leads_list.Visible = false;
                     close_lead.Visible = false;
                     lbl_norecordes_found.Text = "No Records Found.";
                     lblInsert1.Text = "No Records Found.";

@@ -204,6 +204,7 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page
                                 if (dt.Rows.Count == 1)
                                 {
                                     lblInsert0.Text = "First click on submit item button and then submit enquiry / Quotation.";
+                                    return;
                                 }
                                 else
                                 {
@@ -256,6 +257,7 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page
                                 if (dt.Rows.Count == 1)
                                 {
                                     lblInsert0.Text = "First click on submit item button and then submit enquiry / Quotation.";
+                                    return;
                                 }
                                 else
                                 {

@@ -48,6 +48,7 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page, System.Web.Sessio
             rblLead.Checked = false;
             rblEnq.Checked = false;
             rblQuo.Checked = true;
+            flagCust = 0;
             hf_Enq_quo_Type.Value = "Quot";
             hf_ennq_quot_check.Value = "qt";
             // The record id from CommandArgument is passed as a BigInt value. A non-numeric or

@@ -73,7 +73,9 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page
                 DataTable dt_area = dbconnect.getData("select s.StateName from DomesticState ds inner join States s  on ds.StateId=s.StateId  where USER_ID=" + user_id + " and ds.RID='" + ddl_AreaName_list.SelectedValue.Replace("'", "''") + "'");
                 if (dt_area.Rows.Count > 0)
                 {
-                    string val = dt_area.Rows[0]["StateName"].ToString();
+                    string val = "";
+                    foreach (DataRow dr in dt_area.Rows)
+                        val += (val == "" ? "" : ",") + dr["StateName"];
                     string areawise = val.Replace("'", "''").Replace(",", "','");
 
                     input_Quotation = " CrState in('" + areawise + "')";

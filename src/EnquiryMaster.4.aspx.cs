@@ -422,6 +422,7 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page
             PnlNewleadcust.Visible = false;
             btnLead.Visible = true;
             flagCust = 0;
+            flagCust1 = 0;
         }
         catch (Exception ex)
         {
@@ -474,8 +475,7 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page
             txtLemail.Text = lblEmail.Text;
             txtMo.Text = lblMoNo1.Text;
             txtLCustNm.Text = txtCustNm.Text;
-            // flagCust1 marks that the new-lead customer form was opened. The close button resets
-            // flagCust and not this flag.
+            // flagCust1 marks that the new-lead customer form was opened; the close button resets it.
             flagCust1 = 1;
             bindcust1();
             bindarea(ddlArea_lead);

@@ -463,8 +463,8 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page
             StringWriter stringWrite = new StringWriter();
             HtmlTextWriter htmlWrite =
             new HtmlTextWriter(stringWrite);
-            bind_lead_pending_for_followup_list("", "");    //function for binding the data
             gv_leads_list.AllowPaging = false;
+            bind_lead_pending_for_followup_list("", "");    //function for binding the data
             gv_leads_list.Columns[10].Visible = false;
             gv_leads_list.Columns[9].Visible = false;
             gv_leads_list.HeaderRow.Style.Add("background-color", "#FFFFFF");

@@ -200,7 +200,11 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page
         cmd.Parameters.Add("@pdf_url", SqlDbType.VarChar).Value = "";
         cmd.Parameters.Add("@EmpName", SqlDbType.VarChar).Value = CrPName;
 
-        if (hf_enquiry_rowid_close.Value == "")
+        if (hf_lead_convert_enq_quot.Value == "Lead")
+        {
+            cmd.Parameters.Add("@convert_ref_id", SqlDbType.BigInt).Value = hf_lead_update_rowid.Value;
+        }
+        else if (hf_enquiry_rowid_close.Value == "")
         {
             cmd.Parameters.Add("@convert_ref_id", SqlDbType.BigInt).Value = 0;
         }
@@ -434,14 +438,14 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page
                 bind_customer_dropdown();
             }
             hf_convert_to_quotation.Value = "";
-            Clear();
-            txt_enq_quot_no.Text = "";
             if (txtperNm.Text != "")
             {
                 String per_det = "insert into PersonMaster(CID,CrPName,CrPMob,CrPEmail,user_id) values('" + CID + "','" + txtperNm.Text.Replace("'", "''") + "','" + txtMob.Text.Replace("'", "''") + "','" + txtemailidp.Text.Replace("'", "''") + "','" + user_id + "')";
                 dbconnect.ExecuteNonQuery(per_det);
 
             }
+            Clear();
+            txt_enq_quot_no.Text = "";
 
             string type = Request.QueryString["type"].ToString();
 

@@ -59,6 +59,12 @@ public class EndStatusTests
         var grid = site.Text("gv_end_status_details");
         Assert.Contains("Supply Order Monitoring Price far too high", grid);
         Assert.DoesNotContain("Price too high", grid);
+
+        using var lead = await Add("Wrong contact", "2", 5);   // a Leads row, its description only
+        await lead.Post(eventTarget: Link(lead, "Wrong contact", "lnkEdit"));
+        lead.Set(Regex.Match(lead.Html, "id=\"([^\"]*txt_status_desc[^\"]*)\"").Groups[1].Value, "Wrong contact person");
+        await lead.Post(eventTarget: Link(lead, "Wrong contact", "lnkUpdate"));
+        Assert.Contains("Leads Wrong contact person", lead.Text("gv_end_status_details"));
     }
 
     [Fact]

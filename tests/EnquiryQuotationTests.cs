@@ -112,6 +112,39 @@ public class EnquiryQuotationTests
     }
 
     [Fact]
+    public async Task A_new_person_typed_on_the_form_is_stored_with_the_enquiry_and_offered_for_the_customer()
+    {
+        var id = Id();
+        using var site = await Fill("e", "1", "NP-" + id, "03/03/2003", "E001", "Hot", ("1", "1", "1"));
+        site.Set("hf_person_id", ""); site.Set("hf_person_name", "");
+        site.Set("txtperNm", "Priya " + id);
+        site.Run("txtperNm", "oninput");
+        await site.Post("btnSubmit");
+        Assert.Equal("Record inserted successfully", site.Text("lblInsert0"));
+        Assert.Equal("Priya " + id, Scalar($"select PName from EnquiryMaster where enq_quo_no = 'NP-{id}'"));
+        using var form = await Site.SignIn(Page + "?type=Leads&e=e");
+        await Choose(form, "ddlCrName", "1");
+        Assert.Contains($">Priya {id}</option>", form.Html);
+    }
+
+    [Fact]
+    public async Task The_quotation_search_by_area_finds_every_state_of_the_area()
+    {
+        var id = Id();
+        foreach (var state in new[] { "Maharashtra", "Gujarat" })
+        {
+            using var site = await Fill("q", "3", $"AR-{state}-{id}", "10/10/2008", "E001", "Hot", ("1", "1", "1"));
+            site.Set("txt_state_customer", state);
+            await site.Post("btnSubmit");
+            Assert.Equal("Record inserted successfully", site.Text("lblInsert0"));
+        }
+        using var list = await List("q", "01/10/2008", "31/10/2008");
+        list.Set("ddl_search_value", "5");
+        await Choose(list, "ddl_AreaName_list", "1");
+        Assert.Equal("2 records found.", list.Text("lbl_no_search"));
+    }
+
+    [Fact]
     public async Task The_international_radio_lists_the_international_customers()
     {
         using var site = await Site.SignIn(Page + "?type=Leads&e=e");
@@ -163,6 +196,7 @@ public class EnquiryQuotationTests
         await Choose(form, "ddlPName", "Motor " + id);
         await Choose(form, "txtMName", "M-" + id);
         Assert.Equal("This model already exist.Please enter another one", form.Text("lblInsert"));
+        Assert.False(form.Run("Button2", "onclick"));   // Save does not post
     }
 
     [Theory]
@@ -301,6 +335,7 @@ public class EnquiryQuotationTests
         await Add("e", "2", "E8-" + id, "14/05/2005", "E003", "Warm", ("3", "3", "2"), ("1", "2", "1"));
         using var site = await List("e", "01/05/2005", "31/05/2005");
         var row = Row(site, "gvShowModelDetails", "lbl_enq_rowid1", Rowid("E8-" + id));
+        await site.Post(eventTarget: $"gvShowModelDetails${row}$lnkCustomer_Name_enquiry");   // "Add to customers", not followed
         await site.Post(eventTarget: $"gvShowModelDetails${row}$lnk_convert_enquiry_to_quotation");
         Assert.Equal("Quotation Master", site.Text("lbl_heading_top_msg"));
         Assert.Equal($"Deccan Engineering Kavya Rao Karnataka Bengaluru South E8-{id} 14/05/2005 E003 Warm",

@@ -26,6 +26,9 @@ public class ExpensesTests
         Assert.Contains("05-07-2019 Ravi Kumar 200 Lunch 250 1000 Taxi Paper rolls 1450.00", grid);
         Assert.Equal("", site.Text("lblView"));
 
+        await ChooseEmployee(site, "1");
+        Assert.Contains("12-07-2019 Admin User 0", Regex.Replace(site.Text("GridView1"), "\\s+", " "));
+
         await ChooseEmployee(site, "3");
         Assert.Equal("No search found for this Employee", site.Text("lblView"));
     }

@@ -76,6 +76,8 @@ public class LeadTests
         await site.Post(eventTarget: "gv_leads_list", eventArgument: "Page$2");
         Assert.Equal(1, Rows(site));
         Assert.Contains("List lead 01", Grid(site));
+        await site.Post("btn_export");
+        Assert.Equal(11, Regex.Matches(site.Html, "List lead \\d\\d").Select(m => m.Value).Distinct().Count());
 
         using var report = await Site.SignIn(Page + "?type=Report&tp=l", userId: 72);
         report.Set("txt_lead_from_date_search", "01/07/2019");
@@ -159,6 +161,8 @@ public class LeadTests
         Assert.Equal("Record deleted successfully.", site.Text("lbl_delete_up_lead_msg"));
         Assert.DoesNotContain("Deleted lead", Grid(site));
         Assert.Contains("Kept lead", Grid(site));
+        await site.Post(eventTarget: Row(site, "Kept lead") + "lnkDelete_lead");
+        Assert.Equal(0, Rows(site));
     }
 
     [Fact]
@@ -221,6 +225,10 @@ public class LeadTests
         await site.Post(eventTarget: Row(site, $"Convert {id} E") + "lnk_convert_to_enquiry");
         Assert.Equal($"Convert {id} E", site.Form["txtCustNm"]);
         Assert.Contains("id=\"pnl_update_leads_qty_val\"", site.Html);
+        site.Set("txt_lead_enquiry_no", "ENQ-" + id); site.Set("txt_lead_enquirydate", Today);
+        await site.Post("btnSubmit1");
+        Assert.Equal("First click on submit item button and then submit enquiry / Quotation.", site.Text("lblInsert0"));
+        Assert.Equal(0, Scalar($"select count(*) from EnquiryMaster where CName = 'Convert {id} E' and (status <> 'Lead' or e_q_close = 1)"));
         await AddLine(site, 0, "Centrifugal Pump", "CP-100", "2");
         Assert.Equal("85000.00", site.Form["grid_conver_enq_qu$ctl02$txt_Price_gvlead1"]);
         Assert.Equal("170000.00", Total(site));
@@ -235,6 +243,8 @@ public class LeadTests
         Assert.DoesNotContain($"Convert {id} E", Grid(site));
         Assert.Equal($"Enq.-No.:ENQ-{id} - {Today}", Db.Scalar($"select Quotation_ref from EnquiryMaster where CName = 'Convert {id} E' and status = 'Lead' and e_q_close = 1"));
 
+        await site.Post("btnLead");   // the new-customer form, opened and closed again
+        await site.Post("btnCloseLeadNew");
         await site.Post(eventTarget: Row(site, $"Convert {id} Q") + "lnk_convert_to_enquiry");
         site.Set("convert", "rb_convert_quotation");
         await site.Post(eventTarget: "rb_convert_quotation");
@@ -258,6 +268,48 @@ public class LeadTests
         var lines = "select count(*) from Enquiry_quotation_mul_item i join EnquiryMaster e on e.Rowid = i.en_quo_id where e.enq_quo_no = ";
         Assert.Equal(1, Scalar(lines + $"'ENQ-{id}' and i.qty = 2 and i.total = 170000"));
         Assert.Equal(1, Scalar(lines + $"'QTN-{id}' and i.qty = 3 and i.total = 45000"));
+    }
+
+    [Fact]
+    public async Task A_lead_converted_from_the_report_list_keeps_its_follow_ups()
+    {
+        var name = "Report convert " + Id();
+        using (var form = await Site.SignIn(Page + "?type=Leads"))
+        {
+            await AddLead(form, name, "Pune", "1", "Warm", "E001");
+            await AddLead(form, name + " kept");   // an empty list would show "No Records Found." in place of the message
+        }
+        var lead = Db.Scalar($"select Rowid from EnquiryMaster where CName = '{name}'")!.ToString()!;
+        using var site = await Site.SignIn(Page + "?type=Report&tp=l");
+        Assert.Equal("0", await PageMethodTests.Call(site, "Add_Follow_up_updates", new
+        {
+            Disccusspoints = "Asked for a demo " + name, Person_name = "Anil Mehta", enq_quot_id = lead, EID = "1", FollowupDate = "", userid = "1"
+        }));
+        site.Set("ddl_search_lead", "1");
+        await Choose(site, "txt_search_lead", name);
+        await site.Post(eventTarget: Row(site, name) + "lnk_convert_to_enquiry");
+        await AddLine(site, 0, "Centrifugal Pump", "CP-100", "1");
+        site.Set("txt_lead_enquiry_no", "RC-" + name[^6..]); site.Set("txt_lead_enquirydate", Today);
+        await site.Post("btnSubmit1");
+        Assert.Equal("Record successfully converted Lead to Enquiry.", site.Text("lblInsert1"));
+        var enquiry = Db.Scalar($"select Rowid from EnquiryMaster where enq_quo_no = 'RC-{name[^6..]}'")!.ToString();
+        Assert.Contains("<disccuss_points>Asked for a demo " + name, await PageMethodTests.Call(site, "bind_Lead_follow_up", new { enq_quot_lead = enquiry, userid = "1" }));
+    }
+
+    [Fact]
+    public async Task The_generated_leads_summary_of_a_customer_lists_the_leads_under_its_name()
+    {
+        using (var form = await Site.SignIn(Page + "?type=Leads", userId: 78))
+        {
+            await AddLead(form, "Deccan Engineering");
+            await AddLead(form, "Western Builders");
+        }
+        using var site = await Site.SignIn(Page + "?type=Report&tp=l&hlead=1&w=1", userId: 78, keys: new()
+        {
+            ["summary_from_date"] = Today, ["summary_to_date"] = Today, ["search_Type"] = "Customer", ["search_value"] = "2"
+        });
+        Assert.Contains("Deccan Engineering", Grid(site));
+        Assert.DoesNotContain("Western Builders", Grid(site));
     }
 
     [Fact]

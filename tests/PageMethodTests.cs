@@ -10,7 +10,7 @@ public class PageMethodTests
     const string Page = "Admin/EnquiryMaster.aspx";
 
     /// <summary>Posts what the page's script posts (JSON of the parameters, to EnquiryMaster.aspx/method); the answer's "d".</summary>
-    static async Task<string> Call(Site site, string method, object args)
+    internal static async Task<string> Call(Site site, string method, object args)
     {
         var json = args as string ?? JsonSerializer.Serialize(args);
         var r = await site.Send(new HttpRequestMessage(HttpMethod.Post, Page + "/" + method) { Content = new StringContent(json, Encoding.UTF8, "application/json") });

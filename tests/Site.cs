@@ -75,6 +75,23 @@ public sealed class Site : IDisposable
         return m.Success ? Regex.Replace(WebUtility.HtmlDecode(Regex.Replace(m.Groups[2].Value, "<[^>]+>", " ")), "\\s+", " ").Trim() : "";
     }
 
+    /// <summary>Runs the inline handler (onclick, oninput...) of the element with this id in Node.js, as the browser
+    /// would, on a document holding the form's fields; keeps the fields it sets and says whether it lets the post go.</summary>
+    public bool Run(string id, string handler)
+    {
+        string code = Attr(Regex.Match(Html, "<[^>]*id=\"" + Regex.Escape(id) + "\"[^>]*>").Value, handler);
+        var fields = Form.ToDictionary(kv => kv.Key.Replace('$', '_'), kv => kv.Value);
+        string script = "const v = JSON.parse(process.argv[1]), e = {}; var WebForm_PostBackOptions = function () {}, WebForm_DoPostBackWithOptions = function () {};"
+            + " const document = { getElementById: i => e[i] = e[i] || { value: v[i] === undefined ? '' : v[i] } };"
+            + " const r = (function () { " + code + " }).call(document.getElementById(process.argv[2]));"
+            + " for (const i in e) e[i] = e[i].value; console.log(JSON.stringify({ go: r !== false, e }));";
+        var node = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("node") { ArgumentList = { "-e", script, System.Text.Json.JsonSerializer.Serialize(fields), id }, RedirectStandardOutput = true })!;
+        var answer = System.Text.Json.JsonDocument.Parse(node.StandardOutput.ReadToEnd()).RootElement;
+        node.WaitForExit();
+        foreach (var field in answer.GetProperty("e").EnumerateObject()) Form[NameOf(field.Name)] = field.Value.GetString() ?? "";
+        return answer.GetProperty("go").GetBoolean();
+    }
+
     public async Task<HttpResponseMessage> Send(HttpRequestMessage request) => await http.SendAsync(request);
 
     async Task<string> Read(HttpResponseMessage r)

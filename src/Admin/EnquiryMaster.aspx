@@ -174,6 +174,10 @@
     <asp:Label ID="lblInsert1" runat="server" />
 </asp:Panel>
 
+<%-- The customer's state and city: every enquiry / quotation submit reads them, a lead's conversion from the report list too. --%>
+State <asp:TextBox ID="txt_state_customer" runat="server" />
+City <asp:TextBox ID="txt_customer_city" runat="server" />
+
 <%-- Manual entry: the enquiry / quotation form --%>
 <asp:Panel ID="pnlManual" runat="server" Visible="false">
     <asp:Panel ID="pnlall" runat="server">
@@ -201,6 +205,7 @@
                 // The submit reads the chosen person from hf_person_id / hf_person_name; mobile and e-mail come from bind_person_list.
                 function personChosen(list) {
                     document.getElementById('hf_person_id').value = list.value;
+                    document.getElementById('hf_new_person_existing').value = '';
                     document.getElementById('hf_person_name').value = list.selectedIndex > 0 ? list.options[list.selectedIndex].text : '';
                     var x = new XMLHttpRequest();
                     x.open('POST', 'EnquiryMaster.aspx/bind_person_list');
@@ -209,12 +214,10 @@
                     x.send(JSON.stringify({ _CID_val: list.value, userid: document.getElementById('hf_user_id').value }));
                 }
             </script>
-            New person <asp:TextBox ID="txtperNm" runat="server" />
+            New person <asp:TextBox ID="txtperNm" runat="server" oninput="document.getElementById('hf_new_person_existing').value = this.value ? 'NewPerson' : '';" />
             <asp:RequiredFieldValidator ID="RequiredFieldValidator_Person_Name" runat="server" ControlToValidate="txtperNm" Enabled="false" ValidationGroup="enq" ErrorMessage="Enter the person's name." />
             Mobile <asp:TextBox ID="txtMob" runat="server" />
             Email <asp:TextBox ID="txtemailidp" runat="server" />
-            State <asp:TextBox ID="txt_state_customer" runat="server" />
-            City <asp:TextBox ID="txt_customer_city" runat="server" />
             Area <asp:TextBox ID="txt_cust_area_name" runat="server" />
         </asp:Panel>
         <asp:Panel ID="enqref" runat="server" Visible="false">
@@ -591,7 +594,7 @@
     Description <asp:TextBox ID="txtDescription" runat="server" />
     Price <asp:TextBox ID="txtPrice" runat="server" />
     <asp:HiddenField ID="hf_model_name_exist" runat="server" />
-    <asp:Button ID="Button2" runat="server" Text="Save" OnClick="Button2_Click" ValidationGroup="product" />
+    <asp:Button ID="Button2" runat="server" Text="Save" OnClick="Button2_Click" ValidationGroup="product" OnClientClick="if (document.getElementById('hf_model_name_exist').value == '1') return false;" />
     <asp:LinkButton ID="Linknewproductclose" runat="server" Text="Close" OnClick="Linknewproductclose_Click" />
     <asp:Label ID="lblInsert" runat="server" />
 </asp:Panel>

@@ -754,13 +754,7 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page, System.Web.Sessio
             ddl_search_grade.Visible = false;
             txt_search.Text = "";
             lbl_delete_up_lead_msg.Text = "";
-            lbl_count_date_format_wrong.Text = "";
-            lblDeletedCompulasory.Text = "";
-            lblExcelError.Text = "";
-            lbl_product_delete.Text = "";
-            lbl_duplicate_msg.Text = "";
-            lbl_insert_count.Text = "";
-            lblCustDeleted.Text = "";
+            clear_labes();
             lblTest0.Text = "";
 
             if (rb_leads.Checked == true)

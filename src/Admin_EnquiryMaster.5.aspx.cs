@@ -346,6 +346,7 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page
                 txt_lead_enquiry_no.Text = "";
                 txt_lead_enquirydate.Text = "";
                 hf_lead_update_rowid.Value = "0";
+                hf_lead_convert_enq_quot.Value = "";
                 lead_person_name.Visible = false;
                 lead_email_id.Visible = true;
                 lead_mobileno.Visible = true;

@@ -43,6 +43,12 @@ public class EnquiryQuotationTests
     static async Task<Site> Fill(string e, string customer, string no, string date, string employee, string grade, params (string, string, string)[] lines)
     {
         var site = await Site.SignIn(Page + "?type=Leads&e=" + e);
+        await FillForm(site, customer, no, date, employee, grade, lines);
+        return site;
+    }
+
+    internal static async Task FillForm(Site site, string customer, string no, string date, string employee, string grade, params (string, string, string)[] lines)
+    {
         await Choose(site, "ddlCrName", customer);
         for (int n = 0; n < lines.Length; n++) await AddLine(site, n, lines[n].Item1, lines[n].Item2, lines[n].Item3);
         var person = Regex.Match(site.Html, "id=\"ddlPersonName\".*?<option value=\"(\\d+)\">([^<]+)<", RegexOptions.Singleline);
@@ -52,7 +58,6 @@ public class EnquiryQuotationTests
         site.Set("txt_enq_quot_no", no); site.Set("txtDate", date);
         site.Form["ddl_emplyee_list"] = employee;
         site.Set("ddl_enq_quot_grade", grade);
-        return site;
     }
 
     static async Task Add(string e, string customer, string no, string date, string employee, string grade, params (string, string, string)[] lines)

@@ -255,6 +255,14 @@ public class LeadTests
         Assert.Equal("Record successfully converted Lead to Quotation.", site.Text("lblInsert1"));
         Assert.DoesNotContain($"Convert {id} Q", Grid(site));
 
+        // An enquiry then added from the form on the same page is stored as on a freshly opened page.
+        site.Set("entry", "rblEnq");
+        await site.Post(eventTarget: "rblEnq");
+        await EnquiryQuotationTests.FillForm(site, "1", "AE-" + id, Today, "E002", "Hot", ("1", "2", "1"));
+        await site.Post("btnSubmit");
+        Assert.Equal("Record inserted successfully", site.Text("lblInsert0"));
+        Assert.Equal(1, Scalar($"select count(*) from EnquiryMaster e join Add_Multiple_ECode a on a.Rowid = e.Rowid where e.enq_quo_no = 'AE-{id}' and e.EmpName = 'Ravi Kumar' and a.ECode = 'E002'"));
+
         await site.Post("btnShow");
         site.Set("ddl_search_value", "1");
         await Choose(site, "txt_search", $"Convert {id} E");

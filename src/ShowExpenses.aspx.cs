@@ -12,7 +12,7 @@ public partial class ShowExpenses : System.Web.UI.Page
 {
     SqlConnection cn = new SqlConnection();
     System.Collections.ArrayList arr = new System.Collections.ArrayList();
-    static int user_id;
+    int user_id;
     public int k;
     public int j;
     public int empid;
@@ -21,14 +21,14 @@ public partial class ShowExpenses : System.Web.UI.Page
     protected void Page_Load(object sender, EventArgs e)
     {
 
+        if (Session["Admin"] == null || Session["User_id"] == null)
+        {
+            Response.Redirect("~/index.aspx");
+
+        }
+        user_id = int.Parse(Session["User_id"].ToString());
         if (!IsPostBack)
         {
-            if (Session["Admin"] == null || Session["User_id"] == null)
-            {
-                Response.Redirect("~/index.aspx");
-
-            }
-            user_id = int.Parse(Session["User_id"].ToString());
             hf_user_id.Value = user_id.ToString();         
             bindData_Emp();
         }
@@ -39,16 +39,18 @@ public partial class ShowExpenses : System.Web.UI.Page
     {
         try 
         {
-            SqlDataAdapter da = new SqlDataAdapter("select distinct (select CONVERT(CHAR(10),add_date,105)) as add_date,e.ename,daily_expenses_cost,daily_expenses_description, daily_travel_cost,daily_mtrl_cost,daily_travel_description,daily_mtrl_description ,TotalExpenses from Work_progress wp inner join employeemaster e on e.EID=wp.empid where wp.user_id = @user_id and wp.Empid = @empid  and add_date between '2019-07-01' AND '2019-07-30'", dbconnect.getConnection());
+            SqlDataAdapter da = new SqlDataAdapter("select distinct (select CONVERT(CHAR(10),add_date,105)) as add_date,e.ename,daily_expenses_cost,daily_expenses_description, daily_travel_cost,daily_mtrl_cost,daily_travel_description,daily_mtrl_description ,TotalExpenses from Work_progress wp inner join employeemaster e on e.EID=wp.empid where wp.user_id = @user_id and wp.Empid = @empid  and add_date >= convert(datetime, @from_date, 103) AND add_date < dateadd(day, 1, convert(datetime, @to_date, 103))", dbconnect.getConnection());
             da.SelectCommand.Parameters.AddWithValue("@user_id", user_id);
             da.SelectCommand.Parameters.AddWithValue("@empid", ddlEName.SelectedValue);
+            da.SelectCommand.Parameters.AddWithValue("@from_date", hf_from_date_enquiry.Value);
+            da.SelectCommand.Parameters.AddWithValue("@to_date", hf_todate_enquiry.Value);
             DataTable dt = new DataTable();
             da.Fill(dt);
             if (dt.Rows.Count > 0)
             {
-                int v1 = Convert.ToInt32(dt.Rows[0]["daily_expenses_cost"].ToString());
-                int v2 = Convert.ToInt32(dt.Rows[0]["daily_travel_cost"].ToString());
-                int v3 = Convert.ToInt32(dt.Rows[0]["daily_mtrl_cost"].ToString());
+                int.TryParse(dt.Rows[0]["daily_expenses_cost"].ToString(), out int v1);
+                int.TryParse(dt.Rows[0]["daily_travel_cost"].ToString(), out int v2);
+                int.TryParse(dt.Rows[0]["daily_mtrl_cost"].ToString(), out int v3);
                 Panel4.Visible = true;
                 GridView1.DataSource = dt;
                 GridView1.DataBind();
@@ -56,6 +58,7 @@ public partial class ShowExpenses : System.Web.UI.Page
             }
             else
             {
+                Panel4.Visible = false;
                 lblView.Text = "No search found for this Employee";
             }
         }
@@ -205,7 +208,7 @@ public partial class ShowExpenses : System.Web.UI.Page
             }
             else
             {
-                lblView.Text = "No Records Found.";
+                lblView.Text = "";
             }
         }
         catch (Exception error) { ErrorLog.write(error); }
@@ -330,7 +333,7 @@ public partial class ShowExpenses : System.Web.UI.Page
         catch (Exception error) { ErrorLog.write(error); }
 
     }
-    [System.Web.Services.WebMethod]
+    [System.Web.Services.WebMethod(EnableSession = true)]
     public static string show_attachments(string user_id, string UploadedEID)
     {
 
@@ -342,7 +345,7 @@ public partial class ShowExpenses : System.Web.UI.Page
         {
 
             adap.SelectCommand = new SqlCommand("select FilePath,DocumentName from uploaddocuments where   user_id=@user_id and UploadedEID=@UploadedEID", dbconnect.getConnection());
-            adap.SelectCommand.Parameters.AddWithValue("@user_id", user_id);
+            adap.SelectCommand.Parameters.AddWithValue("@user_id", HttpContext.Current.Session["User_id"]);
             adap.SelectCommand.Parameters.AddWithValue("@UploadedEID", UploadedEID);
             adap.Fill(dt);
             dt.TableName = "QuotationAttach";

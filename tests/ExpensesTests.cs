@@ -18,19 +18,25 @@ public class ExpensesTests
     [Fact]
     public async Task Choosing_an_employee_shows_the_daily_expenses_or_says_there_are_none()
     {
+        Db.Scalar("insert into Work_progress (user_id, Empid, add_date, daily_expenses_cost, daily_expenses_description, TotalExpenses) values (1, 3, '2019-07-31', 80, 'Tea', 80)");
         using var site = await Site.SignIn(Page);
+        using var other = await Site.SignIn(Page, userId: 2);   // another company's user opens the page meanwhile
         Assert.Matches("(?s)-Select-.*Ravi Kumar.*Sita Rao", site.Text("ddlEName"));
+        await ChooseEmployee(site, "2");   // the current month has none of the July 2019 rows
+        Assert.Equal("No search found for this Employee", site.Text("lblView"));
+        for (var i = 0; i < 1200 && site.Text("lblCurrentmonth") != "July 2019"; i++) await site.Post("btnPreEmp");
+
+        await ChooseEmployee(site, "1");
+        Assert.Contains("12-07-2019 Admin User 0", Regex.Replace(site.Text("GridView1"), "\\s+", " "));
+
         await ChooseEmployee(site, "2");
         var grid = Regex.Replace(site.Text("GridView1"), "\\s+", " ");
         Assert.Contains("02-07-2019 Ravi Kumar 150 Lunch 300 0 Bus to site", grid);
         Assert.Contains("05-07-2019 Ravi Kumar 200 Lunch 250 1000 Taxi Paper rolls 1450.00", grid);
         Assert.Equal("", site.Text("lblView"));
 
-        await ChooseEmployee(site, "1");
-        Assert.Contains("12-07-2019 Admin User 0", Regex.Replace(site.Text("GridView1"), "\\s+", " "));
-
-        await ChooseEmployee(site, "3");
-        Assert.Equal("No search found for this Employee", site.Text("lblView"));
+        await ChooseEmployee(site, "3");   // the last day of the month, with no travel or material cost
+        Assert.Contains("31-07-2019 Sita Rao 80 Tea", Regex.Replace(site.Text("GridView1"), "\\s+", " "));
     }
 
     [Fact]

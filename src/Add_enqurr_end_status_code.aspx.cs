@@ -19,12 +19,12 @@ public partial class AddEnquiryEndStatusMaster : System.Web.UI.Page
     int user_id;
     protected void Page_Load(object sender, EventArgs e)
     {
+        if (Session["Admin"] == null || Session["User_id"] == null)
+        {
+            Response.Redirect("~/index.aspx");
+        }
         if (!IsPostBack)
         {
-            if (Session["Admin"] == null || Session["User_id"] == null)
-            {
-                Response.Redirect("~/index.aspx");
-            }
             user_id = int.Parse(Session["User_id"].ToString());
         }
         user_id = int.Parse(Session["User_id"].ToString());
@@ -33,6 +33,7 @@ public partial class AddEnquiryEndStatusMaster : System.Web.UI.Page
     {
         pnlShow.Visible = false;
         lbl_delete_update_msg.Text="";
+        lbl_message.Text = "";
         
         try
         {

@@ -17,13 +17,13 @@ public partial class html_AdminUploadedTaskList : System.Web.UI.Page
     protected void Page_Load(object sender, EventArgs e)
     {
 
+        if (Session["Admin"] == null || Session["User_id"] == null || Session["EID"] == null)
+        {
+            Response.Redirect("~/index.aspx");
+        }
         if (!IsPostBack)
         {
 
-            if (Session["Admin"] == null && Session["User_id"] == null || Session["EID"] == null)
-            {
-                Response.Redirect("~/index.aspx");
-            }
             User_id = int.Parse(Session["User_id"].ToString());
             User_id = int.Parse(Session["User_id"].ToString());
             EID = int.Parse(Session["EID"].ToString());

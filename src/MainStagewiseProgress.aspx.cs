@@ -32,13 +32,13 @@ public partial class html_MainStagewiseProgress : System.Web.UI.Page
     {
         try
         {
+            if (Session["Admin"] == null || Session["User_id"] == null)
+            {
+                Response.Redirect("~/index.aspx");
+            }
             if (!IsPostBack)
             {
                 project_name = "";
-                if (Session["Admin"] == null || Session["User_id"] == null)
-                {
-                    Response.Redirect("~/index.aspx");
-                }
                 if (Request.QueryString["pid"] != null)
                 {
                     prid = Convert.ToInt32(Request.QueryString["pid"].ToString());
@@ -133,7 +133,7 @@ public partial class html_MainStagewiseProgress : System.Web.UI.Page
         try
         {
 
-            string str1 = "select Mainstage_name,(convert(decimal(10,2),((100 * mainstage_progress_percentages)/per_days_percentages))) as t_percenates,per_days_percentages from ProjectMain_stages where prid=" + pri_id + " and user_id=" + User_id;
+            string str1 = "select Mainstage_name,(convert(decimal(10,2),((100 * mainstage_progress_percentages)/nullif(per_days_percentages,0)))) as t_percenates,per_days_percentages from ProjectMain_stages where prid=" + pri_id + " and user_id=" + User_id;
             dt = new DataTable();
             dt = dbconnect.getData(str1);
 

@@ -21,12 +21,12 @@ public partial class html_ShowNotApprovedList : System.Web.UI.Page
     {
         
 
+        if (Session["Admin"] == null || Session["User_id"] == null || Session["EID"] == null)
+        {
+            Response.Redirect("~/index.aspx");
+        }
         if (!IsPostBack)
         {
-            if (Session["Admin"] == null && Session["User_id"] == null || Session["EID"] == null)
-            {
-                Response.Redirect("~/index.aspx");
-            }
             User_id = int.Parse(Session["User_id"].ToString());
             EID = int.Parse(Session["EID"].ToString());
             User_id = int.Parse(Session["User_id"].ToString());

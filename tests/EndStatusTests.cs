@@ -46,6 +46,15 @@ public class EndStatusTests
     }
 
     [Fact]
+    public async Task A_postback_after_the_session_ended_goes_to_the_sign_in_page()
+    {
+        using var site = await Site.SignIn(Page);
+        using var ended = new Site { Url = site.Url, Form = site.Form };   // a browser whose session has ended
+        await ended.Post("btnShow");
+        Assert.EndsWith("/index.aspx", ended.Url);
+    }
+
+    [Fact]
     public async Task Editing_a_row_updates_its_type_and_description()
     {
         using var site = await Add("Price too high", "1", 5);

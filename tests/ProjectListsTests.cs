@@ -27,4 +27,21 @@ public class ProjectListsTests
         Assert.DoesNotContain("Foundation", grid);
         Assert.Equal("1", site.Text("ctl00_lbl_sub_stage_notapprvedcount"));
     }
+
+    [Fact]
+    public async Task Without_a_user_id_or_after_the_session_ended_the_lists_go_to_the_sign_in_page()
+    {
+        using var noUser = await Site.SignIn("html/ShowNotApprovedList.aspx", keys: new() { ["User_id"] = "" });
+        Assert.EndsWith("/index.aspx", noUser.Url);
+
+        using var site = await Site.SignIn("html/ShowNotApprovedList.aspx");
+        using var ended = new Site { Url = site.Url, Form = site.Form };   // a browser whose session has ended posts the page back
+        await ended.Post();
+        Assert.EndsWith("/index.aspx", ended.Url);
+
+        using var tasks = await Site.SignIn("html/AdminUploadedTaskList.aspx");
+        using var endedTasks = new Site { Url = tasks.Url, Form = tasks.Form };
+        await endedTasks.Post(eventTarget: "ctl00$ContentPlaceHolder1$gv_palnningdeatils", eventArgument: "Page$2");
+        Assert.EndsWith("/index.aspx", endedTasks.Url);
+    }
 }

@@ -124,7 +124,7 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page
                                 update_quotation_ref_to_enquiry_close(enq_rowid, ddl_delete_close_reason.SelectedItem.Text);
                             }
                         }
-                        bind_enquiry_list("", "", "", "", "");
+                        bind_enquiry_list(EID, "", "", "", "");
                         selectrec.Visible = true;
                         selectrec.Text = "Selected Record close successfully";
                     }
@@ -145,7 +145,7 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page
                                 update_quotation_ref_to_enquiry_close(quo_rowid, ddl_delete_close_reason.SelectedItem.Text);
                             }
                         }
-                        bind_emp_grid("", "", "", "", "");
+                        bind_emp_grid(EID, "", "", "", "");
                         lbl_quot.Visible = true;
                         lbl_quot.Text = "Selected Record close successfully";
 
@@ -264,8 +264,9 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page
                 DataRow drCurrentRow = null;
                 if (dtCurrentTable.Rows.Count > 0)
                 {
-                    // Each pass builds a fresh DataRow from grid row rowIndex. Only the row built
-                    // on the final pass is appended after the loop.
+                    // Each pass writes grid row rowIndex into its table row (table row 0 is the
+                    // empty starting row); the last grid row gets a new DataRow, appended after
+                    // the loop.
                     for (int i = 1; i <= dtCurrentTable.Rows.Count; i++)
                     {
 
@@ -286,10 +287,10 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page
                         {
                             txt_mul_pro_discount.Text = "0";
                         }
-                        drCurrentRow = dtCurrentTable.NewRow();
+                        drCurrentRow = rowIndex + 1 < dtCurrentTable.Rows.Count ? dtCurrentTable.Rows[rowIndex + 1] : dtCurrentTable.NewRow();
                         drCurrentRow["Column4"] = ddl_product_list.SelectedItem.Text;
                         drCurrentRow["Column5"] = ddl_brand_list.SelectedItem.Text;
-                        drCurrentRow["pid"] = ddl_product_list.SelectedValue.ToString();
+                        drCurrentRow["pid"] = lbl_pid.Text;
                         drCurrentRow["Column6"] = txt_product_desc_gridview.Text;
                         if (txt_quantity_gv.Text == "")
                         {

@@ -481,9 +481,8 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page, IRequiresSessionS
                         }
                         else
                         {
-                            // Loop runs once per ViewState row but reads grid rows by
-                            // GridView_Count, which only advances when a row has a product id; a
-                            // row without one is read again on the next pass rather than skipped.
+                            // Loop runs once per ViewState row and reads grid row GridView_Count,
+                            // which advances on every pass; a row without a product id is skipped.
                             for (int i = 1; i <= dt_cur.Rows.Count; i++)
                             {
                                 Label lbl_pid = (Label)gv_add_multiple_product.Rows[GridView_Count].Cells[0].FindControl("lbl_pid_gv");
@@ -510,8 +509,8 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page, IRequiresSessionS
                                     // order; description goes last so any commas it contains fall
                                     // after the fixed fields.
                                     sc.Add(txt_Quantity.Text + "," + txt_price.Text + "," + txt_total.Text + "," + discount + "," + lbl_pid.Text + "," + txt_product_desc.Text);
-                                    GridView_Count++;
                                 }
+                                GridView_Count++;
                             }
                             submitquotation_enquiry(sc);
                             txt_enq_quot_no.Text = "";
@@ -559,8 +558,8 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page, IRequiresSessionS
                     if (lbl_pid.Text != "")
                     {
                         sc.Add(txt_Quantity.Text + "," + txt_price.Text + "," + txt_total.Text + "," + discount + "," + lbl_pid.Text + "," + txt_product_desc.Text);
-                        GridView_Count++;
                     }
+                    GridView_Count++;
                 }
                 submitquotation_enquiry(sc);
             }

@@ -117,6 +117,26 @@ public class EnquiryQuotationTests
     }
 
     [Fact]
+    public async Task A_line_edited_before_adding_the_next_keeps_its_edit_and_a_line_without_a_model_is_left_out()
+    {
+        var no = "E9-" + Id();
+        using var site = await Site.SignIn(Page + "?type=Leads&e=e");
+        await Choose(site, "ddlCrName", "1");
+        await Choose(site, "gv_add_multiple_product$ctl02$ddl_product_name_gv_mul", "1");   // no model picked
+        await site.Post("gv_add_multiple_product$ctl03$ButtonAdd");
+        await AddLine(site, 1, "1", "1", "3");
+        site.Set("gv_add_multiple_product$ctl03$txt_quantity_gv", "4");
+        await AddLine(site, 2, "3", "3", "2");
+        Assert.Equal("4", site.Form["gv_add_multiple_product$ctl03$txt_quantity_gv"]);
+        Assert.Equal("370000.00", site.Text("gv_add_multiple_product_ctl06_lbl_all_quo_total_-1"));
+        site.Set("ddlPersonName", "1"); site.Set("hf_person_id", "1"); site.Set("hf_person_name", "Anil Mehta");
+        site.Set("txt_enq_quot_no", no); site.Set("txtDate", "16/07/2010"); site.Form["ddl_emplyee_list"] = "E001";
+        await site.Post("btnSubmit");
+        Assert.Equal("Record inserted successfully", site.Text("lblInsert0"));
+        Assert.Equal("2 6", Scalar($"select convert(varchar(5), count(*)) + ' ' + convert(varchar(5), sum(qty)) from Enquiry_quotation_mul_item where en_quo_id = {Rowid(no)}"));
+    }
+
+    [Fact]
     public async Task A_new_person_typed_on_the_form_is_stored_with_the_enquiry_and_offered_for_the_customer()
     {
         var id = Id();
@@ -349,12 +369,15 @@ public class EnquiryQuotationTests
         Assert.Equal("GV-50 2 CP-200 1", $"{site.Form["gv_add_multiple_product$ctl02$ddl_product_model_name"]} {site.Form["gv_add_multiple_product$ctl02$txt_quantity_gv"]} "
             + $"{site.Form["gv_add_multiple_product$ctl03$ddl_product_model_name"]} {site.Form["gv_add_multiple_product$ctl03$txt_quantity_gv"]}");
         Assert.Equal("150000.00", site.Text("gv_add_multiple_product_ctl05_lbl_all_quo_total_-1"));
+        await Choose(site, "gv_add_multiple_product$ctl04$ddl_product_name_gv_mul", "1");   // a line with no model, then one more
+        await site.Post("gv_add_multiple_product$ctl05$ButtonAdd");
+        await AddLine(site, 3, "1", "1", "1");
         site.Set("txt_enq_quot_no", "Q8-" + id); site.Set("txtDate", "20/05/2005");
         await site.Post("btnSubmit");
 
         using var quotations = await List("q", "01/05/2005", "31/05/2005");
         Assert.Matches($"Deccan Engineering .*Gate Valve GV-50 Karnataka Bengaluru 20 May 2005 Q8-{id} Sita Rao", quotations.Text("gvEmp"));
-        Assert.Equal("2", Scalar($"select count(*) from Enquiry_quotation_mul_item where en_quo_id = {Rowid("Q8-" + id)}"));
+        Assert.Equal("3", Scalar($"select count(*) from Enquiry_quotation_mul_item where en_quo_id = {Rowid("Q8-" + id)}"));
         Assert.Equal($"Qtn.-No.:Q8-{id} - 20/05/2005", Scalar($"select Quotation_ref from EnquiryMaster where enq_quo_no = 'E8-{id}'"));
     }
 

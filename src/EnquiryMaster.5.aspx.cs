@@ -862,15 +862,15 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page
                         int rowIndex = 0;
                         for (int i = 1; i <= gv_add_multiple_product.Rows.Count; i++)
                         {
-                            DropDownList ddl_product_model_name = (DropDownList)gv_add_multiple_product.Rows[rowIndex].Cells[0].FindControl("ddl_product_model_name");
-                            DropDownList ddl_product_name_gv_mul = (DropDownList)gv_add_multiple_product.Rows[rowIndex].Cells[0].FindControl("ddl_product_name_gv_mul");
-                            Label lbl_pid_gv = (Label)gv_add_multiple_product.Rows[rowIndex].Cells[0].FindControl("lbl_pid_gv");
-                            TextBox txt_quantity_gv = (TextBox)gv_add_multiple_product.Rows[rowIndex].Cells[2].FindControl("txt_quantity_gv");
-                            TextBox txt_Price_gv = (TextBox)gv_add_multiple_product.Rows[rowIndex].Cells[3].FindControl("txt_Price_gv");
-                            Label txt_total_gv = (Label)gv_add_multiple_product.Rows[rowIndex].Cells[5].FindControl("txt_total_gv");
-                            TextBox txt_product_desc_gridview = (TextBox)gv_add_multiple_product.Rows[rowIndex].Cells[1].FindControl("txt_product_desc_gridview");
-                            TextBox txt_mul_pro_discount = (TextBox)gv_add_multiple_product.Rows[rowIndex].Cells[4].FindControl("txt_mul_pro_discount");
-                            CheckBox chkBoxRows_delete = (CheckBox)gv_add_multiple_product.Rows[rowIndex].FindControl("chk_delete");
+                            DropDownList ddl_product_model_name = (DropDownList)gv_add_multiple_product.Rows[i - 1].Cells[0].FindControl("ddl_product_model_name");
+                            DropDownList ddl_product_name_gv_mul = (DropDownList)gv_add_multiple_product.Rows[i - 1].Cells[0].FindControl("ddl_product_name_gv_mul");
+                            Label lbl_pid_gv = (Label)gv_add_multiple_product.Rows[i - 1].Cells[0].FindControl("lbl_pid_gv");
+                            TextBox txt_quantity_gv = (TextBox)gv_add_multiple_product.Rows[i - 1].Cells[2].FindControl("txt_quantity_gv");
+                            TextBox txt_Price_gv = (TextBox)gv_add_multiple_product.Rows[i - 1].Cells[3].FindControl("txt_Price_gv");
+                            Label txt_total_gv = (Label)gv_add_multiple_product.Rows[i - 1].Cells[5].FindControl("txt_total_gv");
+                            TextBox txt_product_desc_gridview = (TextBox)gv_add_multiple_product.Rows[i - 1].Cells[1].FindControl("txt_product_desc_gridview");
+                            TextBox txt_mul_pro_discount = (TextBox)gv_add_multiple_product.Rows[i - 1].Cells[4].FindControl("txt_mul_pro_discount");
+                            CheckBox chkBoxRows_delete = (CheckBox)gv_add_multiple_product.Rows[i - 1].FindControl("chk_delete");
 
                             if (txt_mul_pro_discount.Text == "")
                             {

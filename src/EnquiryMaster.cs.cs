@@ -69,7 +69,7 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page
         {
             string to_date_quot="";
             string from_date_quot="";
-            if (hf_year_no_Quotation.Value != "" || hf_month_no_quotation.Value != "")
+            if (hf_year_no_Quotation.Value != "" && hf_month_no_quotation.Value != "")
             {
                 // Both hidden fields are parsed as whole numbers here, so this block only yields a
                 // range when each holds a valid year and month. For example, year 2024 and month 2
@@ -162,7 +162,7 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page
         {
             string to_date_quot = "";
             string from_date_quot = "";
-            if (hf_year_no_Quotation.Value != "" || hf_month_no_quotation.Value != "")
+            if (hf_year_no_Quotation.Value != "" && hf_month_no_quotation.Value != "")
             {
                 int year_no = Convert.ToInt32(hf_year_no_Quotation.Value);
                 int month_no = Convert.ToInt32(hf_month_no_quotation.Value);
@@ -240,7 +240,7 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page
         {
             string to_date_quot = "";
             string from_date_quot = "";
-            if (hf_year_no_Quotation.Value != "" || hf_month_no_quotation.Value != "")
+            if (hf_year_no_Quotation.Value != "" && hf_month_no_quotation.Value != "")
             {
                 int year_no = Convert.ToInt32(hf_year_no_Quotation.Value);
                 int month_no = Convert.ToInt32(hf_month_no_quotation.Value);
@@ -317,7 +317,7 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page
         {
             string to_date_quot = "";
             string from_date_quot = "";
-            if (hf_year_no_Quotation.Value != "" || hf_month_no_quotation.Value != "")
+            if (hf_year_no_Quotation.Value != "" && hf_month_no_quotation.Value != "")
             {
                 int year_no = Convert.ToInt32(hf_year_no_Quotation.Value);
                 int month_no = Convert.ToInt32(hf_month_no_quotation.Value);
@@ -392,7 +392,7 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page
         {
             string to_date_quot = "";
             string from_date_quot = "";
-            if (hf_year_no_Quotation.Value != "" || hf_month_no_quotation.Value != "")
+            if (hf_year_no_Quotation.Value != "" && hf_month_no_quotation.Value != "")
             {
                 int year_no = Convert.ToInt32(hf_year_no_Quotation.Value);
                 int month_no = Convert.ToInt32(hf_month_no_quotation.Value);
@@ -469,7 +469,7 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page
             {
                 string to_date_quot = "";
                 string from_date_quot = "";
-                if (hf_year_no_Quotation.Value != "" || hf_month_no_quotation.Value != "")
+                if (hf_year_no_Quotation.Value != "" && hf_month_no_quotation.Value != "")
                 {
                     int year_no = Convert.ToInt32(hf_year_no_Quotation.Value);
                     int month_no = Convert.ToInt32(hf_month_no_quotation.Value);
@@ -543,7 +543,7 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page
         {
             string to_date_quot = "";
             string from_date_quot = "";
-            if (hf_year_no_Quotation.Value != "" || hf_month_no_quotation.Value != "")
+            if (hf_year_no_Quotation.Value != "" && hf_month_no_quotation.Value != "")
             {
                 int year_no = Convert.ToInt32(hf_year_no_Quotation.Value);
                 int month_no = Convert.ToInt32(hf_month_no_quotation.Value);

@@ -391,9 +391,7 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page
                         ddl_district_lead_search.Visible = false;
                         ddl_state_lead_search.Visible = false;
                         ddl_employee_wise_leads_search.Visible = false;
-                        // The enquiry report radio is set after the quotation radio. If both are
-                        // in one group, this leaves the enquiry radio selected.
-                        rb_Enquiry_reoprt.Checked = true;
+                        rb_Enquiry_reoprt.Checked = false;
                         ddl_lead_search_grade.Visible = false;
                         pnl_addrecord.Visible = false;
                         pnl_search_cust.Visible = false;
@@ -476,14 +474,13 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page
             hf_Enq_quo_Type.Value = "Quot";
             hf_ennq_quot_check.Value = "qt";
             bindcust();
-            // Unlike the lead and enquiry branches, the summary path here does not call
-            // show_report_design, so the report panels keep their earlier visibility.
             if (Request.QueryString["hquot"] == null && Request.QueryString["hquotpen"] == null)
             {
                 show_report_design();
             }
             else
             {
+                show_report_design();
                 rb_Quotation_report.Checked = true;
                 bind_page_summary_quotation_list();
             }
@@ -533,7 +530,7 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page
                 {
                     div_lead_previ_next.Style.Add("margin-top", "10px");
                     gvEmp.Visible = true;
-                    rb_Enquiry_reoprt.Checked = true;
+                    rb_Quotation_report.Checked = true;
                     btn_Quotation_previous.Visible = false;
                     btn_quotation_next.Visible = false;
                     pnl_show_leads_grid.Visible = true;

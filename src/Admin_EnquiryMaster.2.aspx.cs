@@ -136,7 +136,7 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page, System.Web.Sessio
             ddlref.Items.Insert(0, "-Select-");
             if (ddl_ref_data.Rows.Count > 0)
             {
-                ddlref.Visible = false;
+                ddlref.Visible = true;
                 txtotherref.Visible = false;
                 ddlref.DataSource = ddl_ref_data;														
                 ddlref.DataTextField = "reference";
@@ -362,6 +362,12 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page, System.Web.Sessio
             catch (Exception ex)
             {
                 ErrorLog.write(ex);
+            }
+            finally
+            {
+                dr.Close();
+                connExcel.Close();
+                cn.Close();
             }
         }
         catch (Exception ex)
@@ -925,7 +931,7 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page, System.Web.Sessio
                 string qry_2 = "truncate table Temp_enquiry";
                 dbconnect.ExecuteNonQuery(qry_2);
 
-                ErrorLog.write(ex);
+                throw;
             }
             finally
             {
@@ -938,6 +944,8 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page, System.Web.Sessio
                 string qry_2 = "truncate table Temp_enquiry";
                 dbconnect.ExecuteNonQuery(qry_2);
 
+                dr.Close();
+                connExcel.Close();
                 cn.Close();
             }
         }

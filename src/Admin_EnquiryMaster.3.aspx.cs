@@ -110,7 +110,7 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page
             {
                 lblCustName.Visible = false;
                 bind_customer_list_dropdown(ddl_cust);
-                ddl_cust.Items.Insert(0, "-Select-");
+                ddl_cust.Items.Insert(0, new ListItem("-Select-", "0"));
             }
             else
             {
@@ -130,8 +130,7 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page
                 ddlMName1.Items.Insert(0, lblMName.Text);
             }
             // Collects the ECode values of the employees already linked to this quotation row.
-            // Trailing commas are trimmed and the codes are appended one after another with no
-            // separator.
+            // Trailing commas are trimmed and each code is appended between commas.
             string selectedecode = "";
             DataTable dt_ecode = new DataTable();
             SqlDataAdapter adt_ecode = new SqlDataAdapter("select distinct e.EName,e.ECode from Add_multiple_ECode a left join EmployeeMaster e on e.EID=a.EID where Rowid=@Rowid and e.user_id=@user_id", dbconnect.getConnection());
@@ -143,15 +142,15 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page
                 foreach (DataRow dr in dt_ecode.Rows)
                 {
                     string ecode = dr["ECode"].ToString();
-                    selectedecode += ecode.TrimEnd(',');
+                    selectedecode += "," + ecode.TrimEnd(',') + ",";
                 }
             }
             for (int i = 0; i < ddl_employee.Items.Count; i++)
             {
 
-                // Each checkbox value is looked up as a substring of the joined code string, and a
+                // Each checkbox value is looked up as a whole code in the joined code string, and a
                 // match marks the employee as already assigned.
-                if (selectedecode.Contains(ddl_employee.Items[i].Value))
+                if (selectedecode.Contains("," + ddl_employee.Items[i].Value + ","))
                 {
                     ddl_employee.Items[i].Selected = true;
                 }
@@ -191,8 +190,8 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page
             DropDownList ddl_district = (DropDownList)row.FindControl("ddldistrict_quotation");
             CheckBoxList ddl_emp = (CheckBoxList)row.Cells[0].FindControl("ddl_quotation_employee_update");
             // For a quotation with no customer, the customer is taken from the dropdown and its
-            // name is looked up in CustomerMaster. If "0" is chosen, cid stays 0 and cname stays
-            // empty.
+            // name is looked up in CustomerMaster. If the "-Select-" placeholder (value "0") stays
+            // chosen, cid stays 0 and cname stays empty.
             if (lbl_cid.Text == "0")
             {
                 DropDownList ddl_customer = (DropDownList)row.Cells[0].FindControl("ddl_update_customer_to_quotation");
@@ -264,7 +263,7 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page
                 {
                     string eid_ecodes = dr["ecode"].ToString();
                     eid_ecodes = eid_ecodes.TrimEnd(',');
-                    DBecode = DBecode + eid_ecodes;
+                    DBecode = DBecode + "," + eid_ecodes + ",";
                 }
             }
             foreach (ListItem anoth_ecdoe in ddl_emp.Items)
@@ -277,7 +276,7 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page
                     sele_ecde_id = anoth_ecdoe.Value;
                     // A ticked employee whose code is not yet linked gets its EID looked up by
                     // ECode and is inserted through Sp_Add_Multiple_Ecode.
-                    if (!(DBecode.Contains(sele_ecde_id)))
+                    if (!(DBecode.Contains("," + sele_ecde_id + ",")))
                     {
                         cn.ConnectionString = ConfigurationManager.ConnectionStrings["Project_monitorConnectionString"].ConnectionString;
                         SqlCommand cmd_eid = new SqlCommand("select EID from employeemaster where ECode=@ECode and user_id=@user_id", cn);
@@ -312,7 +311,7 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page
                     sele_ecde_id = anoth_ecdoe.Value;
                     // An unticked employee whose code is in the snapshot has its link row deleted
                     // for this quotation.
-                    if (DBecode.Contains(sele_ecde_id))//if delete code change the  database on this occassion
+                    if (DBecode.Contains("," + sele_ecde_id + ","))//if delete code change the  database on this occassion
                     {
                         string cmdstring = "delete from Add_Multiple_ECode where Rowid=@Rowid and ECode=@ECode";
                         cn.Open();
@@ -408,9 +407,9 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page
                 hf_from_date_quotation.Value = daterange1;
                 hf_todate_quotation.Value = daterange;
             }
-            // Unlike RowEditing and RowUpdating, this branch ignores any typed from/to dates when
-            // no search field is chosen and always uses the month range.
-            if (ddl_search_value.SelectedItem.Text == "-Select-")
+            // As in RowEditing and RowUpdating, with no search field chosen only a full from/to
+            // pair is used as typed; otherwise the month range applies.
+            if (ddl_search_value.SelectedItem.Text == "-Select-" && (txt_enq_quot_from_date_search.Text == "" || txt_enq_quot_to_date_search.Text == ""))
             {
                 bind_emp_grid(this.EID, "", "", daterange1, daterange);
             }

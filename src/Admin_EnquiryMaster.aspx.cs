@@ -340,7 +340,7 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page
                         strEmpVu.Append(" set @emp_user_name =(select EUname from EmployeeMaster where user_id=" + user_id + " and EID=" + EID + " ) ");
                         strEmpVu.Append(" set @emp_password=( select EPwd from EmployeeMaster where user_id=" + user_id + " and EID=" + EID + ") ");
                         strEmpVu.AppendLine(" set @emp_no=(select Rowid from AdminSignin where Username=@emp_user_name and Password=@emp_password and user_id=" + user_id + ") ");
-                        strEmpVu.AppendLine(" select ECode from EmployeeMaster where ESentTo like '%'+@emp_no+'%'");
+                        strEmpVu.AppendLine(" select ECode from EmployeeMaster where ','+ESentTo+',' like '%,'+@emp_no+',%'");
 
                         DataTable dt_passCode = new DataTable();
                         dt_passCode = dbconnect.getData(strEmpVu.ToString());
@@ -413,7 +413,7 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page
           " ,(SELECT convert(datetime, e.enq_quo_date, 111))as em_date,e.cid,e.quotation_enquiry_no,(SELECT [dbo].[ufsFormat] (e.EnquiredDate, 'dd Mmm yyyy')) as EnquiredDate11,e.enq_grade"+
           " ,em.EName,e.Product_Desc,e.EMP_code,e.empname,e.pdf_url from EnquiryMaster e left join FillReport f on e.Rowid=f.enq_quot_id left join EmployeeMaster em on em.ECode=e.EMP_code and em.user_id=e.user_id left join Add_Multiple_ECode a on e.Rowid=a.Rowid " +
           " where e.status = 'Quotation' and ((e.CrState In(" + areaLCDValue + ") ) or e.district in(" + areaLCDValue + ")) and e.user_id = '" + user_id + "'" +
-          " and e_q_delete=0 and e_q_close=0 and (a.ECode in(" + empAssign_view + ") or  a.ECode is null or a.ECode='') order by em_date desc,enq_quo_no desc");
+          " and "+ input_Quotation + " and e_q_delete=0 and e_q_close=0 and (a.ECode in(" + empAssign_view + ") or  a.ECode is null or a.ECode='') order by em_date desc,enq_quo_no desc");
                                 }
                                 else
                                 {
@@ -464,7 +464,7 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page
           "  where e.status = 'Quotation' and ((e.CrState In(" + areaLCDValue + ") ) or e.district in(" + areaLCDValue + ")) and e.user_id = '" + user_id + "' and (e.enq_quo_date between " +
           " (SELECT convert(datetime, '" + from_date_quo + "', 103)as d ) " +
            "  and (SELECT convert(datetime, '" + to_date_quo + "', 103)as ddd )  ) " +
-          " and e_q_delete=0 and e_q_close=0 and (a.ECode in(" + empAssign_view + ") or  a.ECode is null or a.ECode='') order by em_date desc,enq_quo_no desc");
+          " and "+ input_Quotation + " and e_q_delete=0 and e_q_close=0 and (a.ECode in(" + empAssign_view + ") or  a.ECode is null or a.ECode='') order by em_date desc,enq_quo_no desc");
                                 }
                                 else
                                 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Configuration;
 using System.Data;
 using System.Data.SqlClient;
+using System.Web;
 using System.Web.Services;
 using System.Web.UI.WebControls;
 
@@ -256,9 +257,10 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page, System.Web.Sessio
         }
     }
 
-    [WebMethod]
+    [WebMethod(EnableSession = true)]
     public static string find_person_mobile_no(string CID, string user_id)
     {
+        user_id = Convert.ToString(HttpContext.Current.Session["User_id"]);
         DataSet result = new DataSet();
         try
         {
@@ -285,9 +287,10 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page, System.Web.Sessio
         return result.GetXml();
     }
 
-    [WebMethod]
+    [WebMethod(EnableSession = true)]
     public static string Show_Remark(string Rowid, string user_id)
     {
+        user_id = Convert.ToString(HttpContext.Current.Session["User_id"]);
         DataSet result = new DataSet();
         try
         {
@@ -332,9 +335,10 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page, System.Web.Sessio
         return result.GetXml();
     }
 
-    [WebMethod]
+    [WebMethod(EnableSession = true)]
     public static string bind_enq_quot_product_details(string enq_quot_id, string userid)
     {
+        userid = Convert.ToString(HttpContext.Current.Session["User_id"]);
         DataSet result = new DataSet();
         try
         {
@@ -370,9 +374,10 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page, System.Web.Sessio
         return result.GetXml();
     }
 
-    [WebMethod]
+    [WebMethod(EnableSession = true)]
     public static string bind_Enquiry_convert_follow_up(string enq_quot_lead, string userid)
     {
+        userid = Convert.ToString(HttpContext.Current.Session["User_id"]);
         DataSet result = new DataSet();
         DataTable followups = new DataTable();
         try
@@ -429,9 +434,10 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page, System.Web.Sessio
         return result.GetXml();
     }
 
-    [WebMethod]
+    [WebMethod(EnableSession = true)]
     public static string Add_Follow_up_updates(string Disccusspoints, string Person_name, string enq_quot_id, string EID, string FollowupDate, string userid)
     {
+        userid = Convert.ToString(HttpContext.Current.Session["User_id"]);
         string result = "0";
         try
         {
@@ -576,9 +582,10 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page, System.Web.Sessio
         return result.GetXml();
     }
 
-    [WebMethod]
+    [WebMethod(EnableSession = true)]
     public static string bind_Lead_follow_up(string enq_quot_lead, string userid)
     {
+        userid = Convert.ToString(HttpContext.Current.Session["User_id"]);
         DataSet result = new DataSet();
         DataTable followups = new DataTable();
         try
@@ -635,9 +642,10 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page, System.Web.Sessio
         return result.GetXml();
     }
 
-    [WebMethod]
+    [WebMethod(EnableSession = true)]
     public static Admin_EnquiryMaster.PersonDetails[] bind_customer_person_list(string _CID_val, string userid)
     {
+        userid = Convert.ToString(HttpContext.Current.Session["User_id"]);
         List<Admin_EnquiryMaster.PersonDetails> persons = new List<Admin_EnquiryMaster.PersonDetails>();
         try
         {
@@ -670,9 +678,10 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page, System.Web.Sessio
         return persons.ToArray();
     }
 
-    [WebMethod]
+    [WebMethod(EnableSession = true)]
     public static string update_quotation_assign_employee_list(string enq_quot_id, string _EmpCode, string userid)
     {
+        userid = Convert.ToString(HttpContext.Current.Session["User_id"]);
         string result = "0";
         try
         {
@@ -686,14 +695,14 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page, System.Web.Sessio
                 new SqlParameter("@user_id", userid));
             foreach (DataRow row in assigned.Rows)
             {
-                assignedCodes += row["ecode"].ToString().TrimEnd(',');
+                assignedCodes += "," + row["ecode"].ToString().TrimEnd(',') + ",";
             }
 
             List<string> codes = new List<string>();
             foreach (string code in _EmpCode.Split(','))
             {
                 codes.Add(code);
-                if (!assignedCodes.Contains(code))
+                if (!assignedCodes.Contains("," + code + ","))
                 {
                     string employeeId = GetParameterizedScalar(
                         "select EID from employeemaster where ECode=@ECode and user_id=@user_id",
@@ -738,9 +747,10 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page, System.Web.Sessio
         return result;
     }
 
-    [WebMethod]
+    [WebMethod(EnableSession = true)]
     public static string Getmployeelist(string userid)
     {
+        userid = Convert.ToString(HttpContext.Current.Session["User_id"]);
         DataSet result = new DataSet();
         try
         {
@@ -762,13 +772,13 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page, System.Web.Sessio
         return result.GetXml();
     }
 
-    [WebMethod]
+    [WebMethod(EnableSession = true)]
     public static Admin_EnquiryMaster.Product_model[] bind_Product_model_name_list(string PID)
     {
         List<Admin_EnquiryMaster.Product_model> models = new List<Admin_EnquiryMaster.Product_model>();
         SqlDataAdapter adapter = new SqlDataAdapter("sp_select_product_model_name_list", dbconnect.getConnection());
         adapter.SelectCommand.CommandType = CommandType.StoredProcedure;
-        adapter.SelectCommand.Parameters.Add("@user_id", SqlDbType.BigInt).Value = 109;
+        adapter.SelectCommand.Parameters.Add("@user_id", SqlDbType.BigInt).Value = HttpContext.Current.Session["User_id"];
         adapter.SelectCommand.Parameters.Add("@pid", SqlDbType.BigInt).Value = PID;
         DataTable table = new DataTable();
         adapter.Fill(table);

@@ -14,7 +14,7 @@ public class EnquiryPageModesTests
         "pnlImport pln_show_Enq_Quo_reoprt pnl_update_leads_qty_val div_lead_previ_next", "", "Ravi Kumar")]
     [InlineData("?type=Leads&e=e", "Enquiry Master", "Btns pnlManual lbl_enquiry_heading gv_add_multiple_product",
         "pnlLeads enqref lbl_quotation_heading pln_show_Enq_Quo_reoprt", "entry=rblEnq", "Western Builders")]
-    [InlineData("?type=Leads&e=q", "Quotation Master", "Btns pnlManual lbl_quotation_heading enqref gv_add_multiple_product",
+    [InlineData("?type=Leads&e=q", "Quotation Master", "Btns pnlManual lbl_quotation_heading enqref ddlref gv_add_multiple_product",
         "pnlLeads lbl_enquiry_heading pln_show_Enq_Quo_reoprt", "hf_flag_quotation=1", "Centrifugal Pump")]
     [InlineData("?type=Excel&val=1", "Lead / Enquiry / Quotation Excel Uploading", "Btns pnlImport hl_leads lbl_compulsory",
         "pnlManual pnlLeads pln_show_Enq_Quo_reoprt div_lead_previ_next hl_Enquiry", "excel=rb_leads", "Subject")]

@@ -296,6 +296,12 @@ public class EnquiryQuotationTests
         using var site = await List(e, "01/03/2018", "31/03/2018");
         var row = Grid(e) + "$ctl02$";
         await site.Post(eventTarget: Grid(e), eventArgument: "Edit$0");
+        if (e == "q")
+        {
+            await site.Post(eventTarget: row + "ctl00");   // updated with the customer left on "-Select-"
+            Assert.Equal("Record Updated successfully.", site.Text(message));
+            await site.Post(eventTarget: Grid(e), eventArgument: "Edit$0");
+        }
         site.Set(row + customer, "3");
         await Choose(site, row + product, "1");
         site.Set(row + model, "2"); site.Set(row + state, "1"); site.Set(row + city, "Mumbai");
@@ -305,6 +311,22 @@ public class EnquiryQuotationTests
         Assert.Equal("Record Updated successfully.", site.Text(message));
         Assert.Matches("Western Builders .*Centrifugal Pump CP-200 Maharashtra Mumbai .*Sita Rao", site.Text(Grid(e)));
         Assert.Equal("3", Scalar($"select CID from EnquiryMaster where enq_quo_no = '{(e == "e" ? "ENQ" : "QTN")}-H1'"));
+    }
+
+    [Fact]
+    public async Task A_quotation_row_ticks_and_saves_an_employee_whose_code_is_inside_an_assigned_one()
+    {
+        Records.EmployeeE0010();
+        var no = "EC-" + Id();
+        await Add("q", "1", no, "11/11/2011", "E0010", "Hot", ("1", "1", "1"));
+        using var site = await List("q", "01/11/2011", "30/11/2011");
+        await site.Post(eventTarget: "gvEmp", eventArgument: "Edit$0");
+        var employees = "gvEmp$ctl02$ddl_quotation_employee_update$";
+        Assert.Equal(new[] { employees + "3" }, site.Form.Keys.Where(k => k.StartsWith(employees)));   // E0010 ticked, not E001
+        site.Set(employees + "0", "E001");
+        await site.Post(eventTarget: "gvEmp$ctl02$ctl00");
+        Assert.Equal("Record Updated successfully.", site.Text("lbl_quotation_up_dele_msg"));
+        Assert.Equal("E001,E0010", Scalar($"select MIN(ECode) + ',' + MAX(ECode) from Add_Multiple_ECode where Rowid = {Rowid(no)}"));
     }
 
     [Theory]

@@ -84,6 +84,9 @@ public class ExcelImportTests
         Assert.Equal("Please select an Excel file (.xls or .xlsx)", site.Text("lbl_product_delete"));
         await site.PostFile("btnUpload_excel", "FileUpload1", "", null);
         Assert.Equal("Please select a file", site.Text("lbl_product_delete"));
+        var extra = "En_qu_id Cust_name Product_name PMobile_No PEmail_id Remarks model_name qty enq_date enq_ref Person_name value state enq_no district enq_grade EMP_code follow_up_date Notes".Split(' ');
+        await site.PostFile("btnUpload_excel", "FileUpload1", "enquiries.xlsx", Xlsx(extra, extra));   // a column more than the import's table
+        Assert.Equal("Column missmatch", site.Text("lblExcelError"));
 
         using var untyped = await Site.SignIn(Page + "?type=Excel");   // the Excel button with no entry type chosen
         await untyped.PostFile("btnUpload_excel", "FileUpload1", "leads.xlsx", Xlsx(["Cust_name"]));

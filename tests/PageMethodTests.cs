@@ -59,6 +59,8 @@ public class PageMethodTests
         string id = Records.RowId(site.Html, customer);
         Assert.Contains($"remark('{id}')", Records.Row(site.Html, customer));
         Assert.Contains($"<Remarks>{remark}</Remarks>", await Call(site, "Show_Remark", new { Rowid = id, user_id = "1" }));
+        using var other = await Site.SignIn(Page + "?type=Leads", userId: 2);   // another company's user
+        Assert.DoesNotContain(remark, await Call(other, "Show_Remark", new { Rowid = id, user_id = "1" }));
     }
 
     [Theory]
@@ -116,5 +118,10 @@ public class PageMethodTests
         Assert.Equal("0", await Call(site, "update_quotation_assign_employee_list", new { enq_quot_id = id, _EmpCode = "E002,E003", userid = "1" }));
         Assert.Equal("E002,E003", Db.Scalar($"select MIN(ECode) + ',' + MAX(ECode) from Add_Multiple_ECode where Rowid = {id} and Status = 'Quotation'"));
         Assert.Equal(2, Convert.ToInt32(Db.Scalar($"select count(*) from Add_Multiple_ECode where Rowid = {id}")));
+
+        Records.EmployeeE0010();   // E001 is then added beside E0010, whose code holds it
+        await Call(site, "update_quotation_assign_employee_list", new { enq_quot_id = id, _EmpCode = "E0010", userid = "1" });
+        await Call(site, "update_quotation_assign_employee_list", new { enq_quot_id = id, _EmpCode = "E001,E0010", userid = "1" });
+        Assert.Equal("E001,E0010", Db.Scalar($"select MIN(ECode) + ',' + MAX(ECode) from Add_Multiple_ECode where Rowid = {id}"));
     }
 }

@@ -64,6 +64,11 @@ public static class Records
 
     /// <summary>The Rowid that the Follow-ups link of the row showing <paramref name="text"/> hands to the page's script.</summary>
     public static string RowId(string html, string text) => Regex.Match(Row(html, text), @"followups\('\w+', '(\d+)'\)").Groups[1].Value;
+
+    static readonly Lazy<object?> e0010 = new(() => Db.Scalar("insert into EmployeeMaster (user_id, EName, ECode, ESentTo, Type) values (1, 'Zoya Khan', 'E0010', '', 'E')"));
+
+    /// <summary>Adds, once, the employee Zoya Khan, E0010: a code that holds E001.</summary>
+    public static void EmployeeE0010() => _ = e0010.Value;
 }
 
 /// <summary>The reports: month by month with Previous and Next, the dashboard summaries, and the Excel export.</summary>

@@ -135,3 +135,7 @@ FROM EnquiryMaster WHERE enq_quo_no = 'QTN-R1'
 INSERT INTO EnquiryMaster (user_id, status, CID, CName, PName, CrState, district, Quantity, PrName, ModelName, value, EnquiredDate, enq_quo_no, enq_quo_date)
 VALUES (6, 'Enquiry', 0, 'Harbour Works', 'Joseph Dias', 'Goa', 'Panaji', 1, 'Crane', 'HC-1', 500000, '2019-07-10', 'ENQ-6', '2019-07-10')
 GO
+-- Each single-product record carries its product's PID, as the form stores it.
+UPDATE EnquiryMaster SET PID = (SELECT p.PID FROM ProductMaster p WHERE p.[Model Name] = EnquiryMaster.ModelName AND p.user_id = EnquiryMaster.user_id)
+WHERE PID IS NULL AND ISNULL(ModelName, '') <> ''
+GO

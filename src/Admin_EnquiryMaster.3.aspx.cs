@@ -24,7 +24,7 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page
             // Rebuilds the default month range from the hidden year and month fields, in
             // day/month/year form without zero padding. For month 4 this gives "1/4/<year>" to
             // "30/4/<year>", because DaysInMonth returns 30.
-            if (hf_year_no_Quotation.Value != "" || hf_month_no_quotation.Value != "")
+            if (hf_year_no_Quotation.Value != "" && hf_month_no_quotation.Value != "")
             {
 
                 int year_variable = Convert.ToInt32(hf_year_no_Quotation.Value);
@@ -332,7 +332,7 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page
             string daterange1 = "";
             // Rebinds with the same filter and month-range rules as RowEditing, so the grid
             // returns to the page the user was editing on.
-            if (hf_year_no_Quotation.Value != "" || hf_month_no_quotation.Value != "")
+            if (hf_year_no_Quotation.Value != "" && hf_month_no_quotation.Value != "")
             {
 
                 int year_variable = Convert.ToInt32(hf_year_no_Quotation.Value);
@@ -392,7 +392,7 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page
             gvEmp.EditIndex = -1;
             string daterange = "";
             string daterange1 = "";
-            if (hf_year_no_Quotation.Value != "" || hf_month_no_quotation.Value != "")
+            if (hf_year_no_Quotation.Value != "" && hf_month_no_quotation.Value != "")
             {
 
                 int year_variable = Convert.ToInt32(hf_year_no_Quotation.Value);
@@ -513,7 +513,7 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page
             string daterange = "";
             string daterange1 = "";
 
-            if (hf_year_no_Quotation.Value != "" || hf_month_no_quotation.Value != "")
+            if (hf_year_no_Quotation.Value != "" && hf_month_no_quotation.Value != "")
             {
 
                 int year_variable = Convert.ToInt32(hf_year_no_Quotation.Value);

@@ -155,7 +155,7 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page, System.Web.Sessio
                         select_manage_emp.Append(" set @emp_user_name =(select EUname from EmployeeMaster where user_id=" + user_id + " and EID=" + EID + " )  ");
                         select_manage_emp.Append(" set @emp_password=( select EPwd from EmployeeMaster where user_id=" + user_id + " and EID=" + EID + ") ");
                         select_manage_emp.AppendLine(" set @emp_no=(select Rowid from AdminSignin where Username=@emp_user_name and Password=@emp_password and user_id=" + user_id + ") ");
-                        select_manage_emp.AppendLine(" select ECode from EmployeeMaster where ESentTo like '%'+@emp_no+'%'");
+                        select_manage_emp.AppendLine(" select ECode from EmployeeMaster where ','+ESentTo+',' like '%,'+@emp_no+',%'");
 
                         DataTable dt_manage_emp = new DataTable();
                         dt_manage_emp = dbconnect.getData(select_manage_emp.ToString());

@@ -163,7 +163,7 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page
             cmd.Parameters.Add("@EnquiredDate", SqlDbType.VarChar).Value = txtDate.Text;
             cmd.Parameters.Add("@enq_quo_no", SqlDbType.VarChar).Value = txt_enq_quot_no.Text;
         }
-        cmd.Parameters.Add("@reference", SqlDbType.VarChar).Value = txtref.Text;
+        cmd.Parameters.Add("@reference", SqlDbType.VarChar).Value = refernce ?? txtref.Text;
         cmd.Parameters.Add("@status", SqlDbType.VarChar).Value = status;
         cmd.Parameters.Add("@value", SqlDbType.Decimal).Value = value;
         cmd.Parameters.Add("@PID", SqlDbType.Int).Value = PID;

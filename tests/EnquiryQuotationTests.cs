@@ -190,11 +190,12 @@ public class EnquiryQuotationTests
         using var site = await Fill("q", "2", "Q2-" + id, "12/08/2010", "E003", "Warm", ("1", "2", "1"));
         Assert.Contains("id=\"enqref\"", site.Html);
         site.Set("txt_quotation_Enquiry_no", "E2-" + id); site.Set("txt_quotation_enquiry_date", "10/08/2010"); site.Set("txtref", "Site visit");
+        site.Set("ddlref", "Phone call");
         await site.Post("btnSubmit");
         Assert.Equal("Record inserted successfully", site.Text("lblInsert0"));
 
         using var quotations = await List("q", "01/08/2010", "31/08/2010");
-        Assert.Contains("Deccan Engineering Add to customers Kavya Rao Site visit Centrifugal Pump CP-200 Karnataka Bengaluru 12 Aug 2010",
+        Assert.Contains("Deccan Engineering Add to customers Kavya Rao Phone call Centrifugal Pump CP-200 Karnataka Bengaluru 12 Aug 2010",
             quotations.Text("gvEmp"));
         using var enquiries = await List("e", "01/08/2010", "31/08/2010");
         Assert.DoesNotContain("E2-" + id, enquiries.Text("gvShowModelDetails"));

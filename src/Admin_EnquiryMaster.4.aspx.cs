@@ -84,28 +84,28 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page
                     Area a = new Area();
                     states = a.Areawise(EID, user_id, Type);
                     
+                    var EmpCodes = "";
+                    if (Type == "VA")
+                    {
+                        StringBuilder lstESentTo = new StringBuilder("declare @emp_user_name  varchar(100); declare @emp_password  varchar(100); declare @emp_no  varchar(100);  ");
+                        lstESentTo.Append(" set @emp_user_name =(select EUname from EmployeeMaster where user_id="+user_id+" and EID="+EID+" )  ");
+                        lstESentTo.Append(" set @emp_password=( select EPwd from EmployeeMaster where user_id="+user_id+" and EID="+EID+") ");
+                        lstESentTo.AppendLine(" set @emp_no=(select Rowid from AdminSignin where Username=@emp_user_name and Password=@emp_password and user_id="+user_id+") ");
+                        lstESentTo.AppendLine(" select ECode from EmployeeMaster where ','+ESentTo+',' like '%,'+@emp_no+',%'");
+
+                        DataTable DT = new DataTable();
+                        DT = dbconnect.getData(lstESentTo.ToString());
+                        foreach (DataRow dr in DT.Rows)
+                        {
+                            EmpCodes = EmpCodes + "'" + sql_text(dr["ECode"].ToString()) + "',";
+                        }
+                        EmpCodes = EmpCodes + "'" + sql_text(show_EmpCode) + "',";
+                        EmpCodes = EmpCodes.TrimEnd(',');
+                    }
+                    
                     if (from_date_lead == "" || todate_lead == "")
                     {
                        // All records from Begining
-                        
-                        var EmpCodes = "";
-                        if (Type == "VA")
-                        {
-                            StringBuilder lstESentTo = new StringBuilder("declare @emp_user_name  varchar(100); declare @emp_password  varchar(100); declare @emp_no  varchar(100);  ");
-                            lstESentTo.Append(" set @emp_user_name =(select EUname from EmployeeMaster where user_id="+user_id+" and EID="+EID+" )  ");
-                            lstESentTo.Append(" set @emp_password=( select EPwd from EmployeeMaster where user_id="+user_id+" and EID="+EID+") ");
-                            lstESentTo.AppendLine(" set @emp_no=(select Rowid from AdminSignin where Username=@emp_user_name and Password=@emp_password and user_id="+user_id+") ");
-                            lstESentTo.AppendLine(" select ECode from EmployeeMaster where ESentTo like '%'+@emp_no+'%'");
-
-                            DataTable DT = new DataTable();
-                            DT = dbconnect.getData(lstESentTo.ToString());
-                            foreach (DataRow dr in DT.Rows)
-                            {
-                                EmpCodes = EmpCodes + "'" + sql_text(dr["ECode"].ToString()) + "',";
-                            }
-                            EmpCodes = EmpCodes + "'" + sql_text(show_EmpCode) + "',";
-                            EmpCodes = EmpCodes.TrimEnd(',');
-                        }
                         
                         if (input == "")
                         {
@@ -134,8 +134,8 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page
                                     dt = dbconnect.getData("select distinct CName,em.PName,EnquiredDate,CrState,district,em.mobile,sub,email,em.Rowid,(SELECT convert(datetime, EnquiredDate, 103) )as en_date,ef.Enq_quo_lead_id,EMP_code,em.EmpName,em.enq_grade  " +
                                        "from EnquiryMaster em left join tb_enquiry_quotation_lead_follwup ef on  Rowid=ef.Enq_quo_lead_id " +
                                        "left join EmployeeMaster ee on ee.ECode=em.EMP_code and ee.user_id=em.user_id left join Add_Multiple_ECode a on em.Rowid=a.Rowid " +
-                                       "where em.status='Lead' and e_q_delete=0 and e_q_close=0 and em.user_id= " + user_id + " and (a.ECode ='" + sql_text(show_EmpCode) + "'" + " or CrState In(" + states + ") " +
-                                       " or district in(" + states + ")) " + "and (a.ECode in(" + EmpCodes + ")" + "or  a.ECode is null) order by en_date desc");
+                                       "where em.status='Lead' and e_q_delete=0 and e_q_close=0 and em.user_id= " + user_id + " and (a.ECode ='" + sql_text(ddl_employee_wise_leads_search.SelectedValue) + "'" + " or CrState In(" + states + ") " +
+                                       " or district in(" + states + ")) " + "and (a.ECode='" + sql_text(ddl_employee_wise_leads_search.SelectedValue) + "'" + "or  a.ECode is null) order by en_date desc");
                                 }
                                 else
                                 {	// employee select other options                             
@@ -167,7 +167,7 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page
                                 " left join Add_Multiple_ECode a on e.Rowid=a.Rowid where e.status='Lead' " +
                                 "and e_q_delete=0 and e_q_close=0 and e.user_id=" + user_id + "" +
                                 "  and (EnquiredDate between (SELECT convert(datetime, '" + sql_text(from_date_lead) + "', 103)as d1 )" +
-                                "  and  (SELECT convert(datetime, '" + sql_text(todate_lead) + "', 103)as d ))" + " and ( a.ECode='" + sql_text(show_EmpCode) + "'" + "or CrState In(" + states + ") or district in(" + states + "))" + "and (a.ECode='" + sql_text(show_EmpCode) + "'" + "or  a.ECode is null) order by em_date desc");
+                                "  and  (SELECT convert(datetime, '" + sql_text(todate_lead) + "', 103)as d ))" + " and ( a.ECode='" + sql_text(show_EmpCode) + "'" + "or CrState In(" + states + ") or district in(" + states + "))" + "and (a.ECode in(" + (Type == "VA" ? EmpCodes : "'" + sql_text(show_EmpCode) + "'") + ")" + "or  a.ECode is null) order by em_date desc");
                         }
                         else
                         {

@@ -50,7 +50,7 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page
                         }
                         if (ddlDistrict_lead.Visible)
                         {
-                            if (ddlDistrict_lead.SelectedItem.Text == "" && ddlDistrict_lead.SelectedItem.Text == null)
+                            if (ddlDistrict_lead.SelectedItem.Text == "" || ddlDistrict_lead.SelectedItem.Text == null)
                             {
                                 Crsarea = "null";
                             }
@@ -65,7 +65,7 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page
                         }
                         if (ddlState_lead.Visible)
                         {
-                            if (ddlState_lead.SelectedItem.Text == "" && ddlState_lead.SelectedItem.Text == null)
+                            if (ddlState_lead.SelectedItem.Text == "" || ddlState_lead.SelectedItem.Text == null)
                             {
                                 Crsub = "null";
                             }
@@ -230,8 +230,8 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page
                                         if (id1.Text != "")
                                         {
                                             I_collection.Add(txtGrid2.Text + "," + txtGrid3.Text + "," + txt33.Text + "," + dis_val + "," + id1.Text + "," + txtGrid1.Text);
-                                            i++;
                                         }
+                                        i++;
 
                                     }
                                     submitquotation_enquiry(I_collection);
@@ -282,8 +282,8 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page
                                         if (id1.Text != "")
                                         {
                                             I_collection.Add(txtGrid2.Text + "," + txtGrid3.Text + "," + txt33.Text + "," + dis_val + "," + id1.Text + "," + txtGrid1.Text);
-                                            i++;
                                         }
+                                        i++;
 
                                     }
                                     submitquotation_enquiry(I_collection);

@@ -160,31 +160,27 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page, System.Web.Sessio
                         foreach (DataRow dr in dtempcode.Rows)
                         {
                             string ecode_multiple = dr["ECode"].ToString();
-                            // Each stored ECode loses its trailing commas and is joined with no
-                            // separator. For example "E1," and "E2," give "E1E2". So the match
-                            // below only finds a code inside that joined text.
-                            empcode += ecode_multiple.TrimEnd(',');
+                            // Each stored ECode loses its trailing commas and is joined between
+                            // commas. For example "E1," and "E2," give ",E1,,E2,". So the match
+                            // below finds a whole code only.
+                            empcode += "," + ecode_multiple.TrimEnd(',') + ",";
                         }
                     }
 
                     for (int i = 0; i < ddl_emplyee_list.Items.Count; i++)
                     {
-                        // This is a substring test on the joined code string, not an exact match.
-                        // A short code that is part of a longer one (for example "E1" within
-                        // "E12") is also selected. An empty item value always matches.
-                        if (empcode.Contains(ddl_emplyee_list.Items[i].Value))
+                        // The item's code is matched between commas, so a short code that is part
+                        // of a longer one (for example "E1" within "E12") is not selected.
+                        if (empcode.Contains("," + ddl_emplyee_list.Items[i].Value + ","))
                         {
                             ddl_emplyee_list.Items[i].Selected = true;
                         }
                     }
                 }
 
-                // Appended product rows fill indexes 0..count-1 of the grid, so
-                // Rows[cntrgrid_count] is the row after them, the blank entry row kept in
-                // "CurrentTable". If no product lines were found the count stays 0 and the first
-                // row is used. If "CurrentTable" holds no blank row, this index is out of range
-                // and the catch only logs it.
-                GridViewRow row = gv_add_multiple_product.Rows[cntrgrid_count];
+                // The grid's last row is the blank entry row, after the rows already held in
+                // "CurrentTable" and the appended product rows.
+                GridViewRow row = gv_add_multiple_product.Rows[gv_add_multiple_product.Rows.Count - 1];
                 DropDownList ddl_product_name_gv_mul = (DropDownList)row.FindControl("ddl_product_name_gv_mul");
 
                 // Type "A" binds every product. Any other type binds only the products assigned to
@@ -318,13 +314,13 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page, System.Web.Sessio
                     foreach (DataRow dr in dtempcode.Rows)
                     {
                         string ecode_multiple = dr["ECode"].ToString();
-                        empcode += ecode_multiple.TrimEnd(',');
+                        empcode += "," + ecode_multiple.TrimEnd(',') + ",";
                     }
                 }
 
                 for (int i = 0; i < ddl_employee_lead.Items.Count; i++)
                 {
-                    if (empcode.Contains(ddl_employee_lead.Items[i].Value))
+                    if (empcode.Contains("," + ddl_employee_lead.Items[i].Value + ","))
                     {
                         ddl_employee_lead.Items[i].Selected = true;
                     }
@@ -499,13 +495,13 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page, System.Web.Sessio
                 foreach (DataRow dr in dt_emp_code.Rows)
                 {
                     string ecode_multiple = dr["ECode"].ToString();
-                    ecode += ecode_multiple.TrimEnd(',');
+                    ecode += "," + ecode_multiple.TrimEnd(',') + ",";
                 }
             }
 
             for (int i = 0; i < ddl_enquiry_employee_edit.Items.Count; i++)
             {
-                if (ecode.Contains(ddl_enquiry_employee_edit.Items[i].Value))
+                if (ecode.Contains("," + ddl_enquiry_employee_edit.Items[i].Value + ","))
                 {
                     ddl_enquiry_employee_edit.Items[i].Selected = true;
                 }
@@ -573,12 +569,12 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page, System.Web.Sessio
                 Label lbl_cust_name_edit = (Label)row.Cells[0].FindControl("lbl_cust_name_enquiry");
                 // A CID of "0" means the enquiry has no linked customer yet. The name then comes
                 // from the customer picked in the dropdown. If the dropdown still shows the
-                // inserted "-Select-" item, its SelectedValue is that text rather than "0", and
-                // Convert.ToInt32 throws, which is caught and logged.
+                // inserted "-Select-" item (its value is that text), no customer is taken and the
+                // empty name keeps the enquiry's customer.
                 if (lbl_cust_cid_edit.Text == "0")
                 {
                     DropDownList cust_list_enquiry_update = (DropDownList)row.Cells[0].FindControl("ddl_update_customer_to_Enquiry");
-                    if (cust_list_enquiry_update.SelectedValue != "0")
+                    if (cust_list_enquiry_update.SelectedValue != "-Select-")
                     {
                         cust_cid = Convert.ToInt32(cust_list_enquiry_update.SelectedValue);
                         // This query is built by string concatenation, unlike the parameterised
@@ -645,7 +641,7 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page, System.Web.Sessio
                     foreach (DataRow dr in dt_eid.Rows)
                     {
                         string eid_multiple = dr["ecode"].ToString();
-                        eid += eid_multiple.TrimEnd(',');
+                        eid += "," + eid_multiple.TrimEnd(',') + ",";
                     }
                 }
                 foreach (ListItem li in ddl_employee_edit.Items)
@@ -657,9 +653,9 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page, System.Web.Sessio
                         string empname_new = li.Text;
                         emailsend= li.Value;
                         // A code already in the stored Add_Multiple_ECode text is not inserted
-                        // again. Only newly checked staff are added, and the match is by
-                        // substring, as in the edit handler.
-                        if (!eid.Contains(emailsend))
+                        // again. Only newly checked staff are added, and the whole code is
+                        // matched between commas, as in the edit handler.
+                        if (!eid.Contains("," + emailsend + ","))
                         {
                             eid_new = getParamScalar("select EID from employeemaster where ECode=@ECode and user_id=@user_id",
                                 new SqlParameter("@ECode", SqlDbType.VarChar) { Value = emailsend },
@@ -695,7 +691,7 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page, System.Web.Sessio
                         // An unchecked staff member is deleted only when their code occurs in the
                         // stored text. The check and the delete both use the item's Value (the
                         // ECode), while @EmpName above is built from the item Text.
-                        if (eid.Contains(eid_new))
+                        if (eid.Contains("," + eid_new + ","))
                         {
                             string del_add_emp_code = "delete from Add_Multiple_ECode where Rowid=@Rowid and ECode=@ECode";
                             cn.Open();

@@ -14,12 +14,12 @@ using System.Web.Services;
 public partial class Admin_EnquiryMaster : System.Web.UI.Page
 {
 
-    [WebMethod]
+    [WebMethod(EnableSession = true)]
     public static PersonDetailsnew[] bind_person_list(string _CID_val,string userid)
     {
         SqlDataAdapter adt = new SqlDataAdapter("select CrPName,CrpMob,rtrim(ltrim(CrPEmail)) as CrPEmail  from PersonMaster where Rowid=@Rowid and user_id=@user_id", dbconnect.getConnection());
         adt.SelectCommand.Parameters.AddWithValue("@Rowid", _CID_val ?? "");
-        adt.SelectCommand.Parameters.AddWithValue("@user_id", (object)userid ?? DBNull.Value);
+        adt.SelectCommand.Parameters.AddWithValue("@user_id", HttpContext.Current.Session["User_id"] ?? DBNull.Value);
         List<PersonDetailsnew> personlist = new List<PersonDetailsnew>();
         DataTable dt = new DataTable();
         adt.Fill(dt);
@@ -149,10 +149,10 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page
                         {
                             txt_discount.Text = "0";
                         }
-                        drCurrentRow = dtCurrentTable.NewRow();
+                        drCurrentRow = rowIndex + 1 < dtCurrentTable.Rows.Count ? dtCurrentTable.Rows[rowIndex + 1] : dtCurrentTable.NewRow();
                         drCurrentRow["Column4"] = ddl_product_model.SelectedItem.Text;
                         drCurrentRow["Column5"] = ddl_product_name.SelectedItem.Text;
-                        drCurrentRow["pid"] = ddl_product_model.SelectedValue.ToString();
+                        drCurrentRow["pid"] = lbl_pid.Text;
                         drCurrentRow["Column6"] = txt_proDesc.Text;
                         if (txt_quantity.Text == "")
                         {
@@ -327,9 +327,9 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page
                                 {
                                     dr["product_delete"] = "0";
                                 }
-                                rowIndex++;
                                 dtCurrentTable.Rows.Add(dr);
                             }
+                            rowIndex++;
                         }
 
                         for (int j = 0; j < dtCurrentTable.Rows.Count; j++)
@@ -340,6 +340,7 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page
                                 rowIndex--;
                                 dtCurrentTable.Rows[j].Delete();
                                 dtCurrentTable.AcceptChanges();
+                                j--;
 
                             }
 
@@ -348,7 +349,7 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page
 
                         grid_conver_enq_qu.DataSource = dtCurrentTable;
                         grid_conver_enq_qu.DataBind();
-                        GridViewRow grid_row = grid_conver_enq_qu.Rows[rowIndex];
+                        GridViewRow grid_row = grid_conver_enq_qu.Rows[grid_conver_enq_qu.Rows.Count - 1];
                         DropDownList ddl_product_name2 = (DropDownList)grid_row.FindControl("ddl_product_name_gv_mullead");
                         if (Type == "A")
                         {
@@ -422,7 +423,7 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page
                 {
 
                     string ecode = dr2["ecode"].ToString();
-                    currentcode = currentcode + ecode.TrimEnd(',');
+                    currentcode = currentcode + "," + ecode.TrimEnd(',') + ",";
 
                 }
 
@@ -437,7 +438,7 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page
 
                     string text = CH.Text;
                     s = CH.Value;
-                    if (!(currentcode.Contains(s)))
+                    if (!(currentcode.Contains("," + s + ",")))
                     {
                         SqlCommand eid_cmd = new SqlCommand("select EID from employeemaster where ECode=@ECode and user_id=" + user_id + "", cn);
                         eid_cmd.Parameters.Add("@ECode", SqlDbType.VarChar).Value = s;
@@ -469,7 +470,7 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page
                 else
                 {
                     s = CH.Value;
-                    if (currentcode.Contains(s))
+                    if (currentcode.Contains("," + s + ","))
                     {
                         string delucode = "delete from Add_Multiple_ECode where Rowid=@Rowid and ECode=@ECode";
                         cn.Open();
@@ -552,14 +553,14 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page
                 {
 
                     string ename = dr3["ECode"].ToString();
-                    currentcode = currentcode + ename.TrimEnd(',');
+                    currentcode = currentcode + "," + ename.TrimEnd(',') + ",";
 
                 }
 
             }
             for (int i = 0; i < ddl_employee_name.Items.Count; i++)
             {
-                if (currentcode.Contains(ddl_employee_name.Items[i].Value))
+                if (currentcode.Contains("," + ddl_employee_name.Items[i].Value + ","))
                 {
 
                     ddl_employee_name.Items[i].Selected = true;
@@ -610,6 +611,7 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page
         cn.Open();
         sda.SelectCommand = cmd;
         sda.Fill(dt);
+        cn.Close();
         return dt;
     }
 

@@ -28,7 +28,7 @@ public class EnquiryQuotationTests
     }
 
     /// <summary>Picks the product and model of line n of the form, types its quantity and adds the line.</summary>
-    static async Task AddLine(Site site, int n, string product, string model, string qty, string description = "")
+    internal static async Task AddLine(Site site, int n, string product, string model, string qty, string description = "")
     {
         var row = $"gv_add_multiple_product$ctl{n + 2:00}$";
         await Choose(site, row + "ddl_product_name_gv_mul", product);

@@ -149,6 +149,24 @@ public class LeadTests
         Assert.Equal(0, Scalar(codes + "'E002'"));
     }
 
+    /// <summary>Adds Zoya Khan, whose code E0010 holds Admin User's E001, to the company's employees.</summary>
+    static void AddZoya() => Db.Scalar("insert into EmployeeMaster (user_id, EName, ECode, Type) select 1, 'Zoya Khan', 'E0010', 'E' where not exists (select 1 from EmployeeMaster where ECode = 'E0010')");
+
+    [Fact]
+    public async Task A_lead_edit_matches_employees_by_their_whole_code()
+    {
+        AddZoya();
+        var name = "Code lead " + Id();
+        using var site = await Site.SignIn(Page + "?type=Leads");
+        await AddLead(site, name, "Pune", "1", "Hot", "E0010");
+        await ShowLeads(site, name);
+        await site.Post(eventTarget: "gv_leads_list", eventArgument: "Edit$0");
+        Assert.False(site.Form.ContainsKey("gv_leads_list$ctl02$ddl_lead_employee_update$0"));   // Admin User is not shown as assigned
+        site.Form["gv_leads_list$ctl02$ddl_lead_employee_update$0"] = "E001";
+        await site.Post(eventTarget: "gv_leads_list$ctl02$ctl00");
+        Assert.Equal(1, Scalar($"select count(*) from Add_Multiple_ECode a join EnquiryMaster e on e.Rowid = a.Rowid where e.CName = '{name}' and a.ECode = 'E001'"));
+    }
+
     [Fact]
     public async Task A_lead_is_deleted_from_its_row()
     {
@@ -229,12 +247,15 @@ public class LeadTests
         await site.Post("btnSubmit1");
         Assert.Equal("First click on submit item button and then submit enquiry / Quotation.", site.Text("lblInsert0"));
         Assert.Equal(0, Scalar($"select count(*) from EnquiryMaster where CName = 'Convert {id} E' and (status <> 'Lead' or e_q_close = 1)"));
-        await AddLine(site, 0, "Centrifugal Pump", "CP-100", "2");
+        await AddLine(site, 0, "Centrifugal Pump", "CP-100", "1");
         Assert.Equal("85000.00", site.Form["grid_conver_enq_qu$ctl02$txt_Price_gvlead1"]);
-        Assert.Equal("170000.00", Total(site));
+        Assert.Equal("85000.00", Total(site));
+        site.Set("grid_conver_enq_qu$ctl02$txt_quantity_gvlead", "2");   // an added line edited, then another added
         await AddLine(site, 1, "Gate Valve", "GV-50", "1");
         Assert.Equal("185000.00", Total(site));
+        await AddLine(site, 2, "Gate Valve", "GV-50", "2");
         site.Set("grid_conver_enq_qu$ctl03$chk_delete11", "on");
+        site.Set("grid_conver_enq_qu$ctl04$chk_delete11", "on");
         await site.Post("btn_delete_itemlead");
         Assert.Equal("170000", Total(site));
         site.Set("txt_lead_enquiry_no", "ENQ-" + id); site.Set("txt_lead_enquirydate", Today);
@@ -276,6 +297,42 @@ public class LeadTests
         var lines = "select count(*) from Enquiry_quotation_mul_item i join EnquiryMaster e on e.Rowid = i.en_quo_id where e.enq_quo_no = ";
         Assert.Equal(1, Scalar(lines + $"'ENQ-{id}' and i.qty = 2 and i.total = 170000"));
         Assert.Equal(1, Scalar(lines + $"'QTN-{id}' and i.qty = 3 and i.total = 45000"));
+    }
+
+    [Fact]
+    public async Task An_enquiry_from_a_lead_goes_to_a_quotation_and_is_edited_with_its_own_lines_and_employees()
+    {
+        AddZoya();
+        var id = Id();
+        using var site = await Site.SignIn(Page + "?type=Leads");
+        await AddLead(site, $"Own {id} E", "Pune", "1", "Hot", "E0010");
+        await AddLead(site, $"Own {id} kept");
+        await ShowLeads(site, "Own " + id);
+        site.Form["ddl_employee_lead"] = "E0010";   // the lists of several choices are posted with one choice here
+        await site.Post(eventTarget: Row(site, $"Own {id} E") + "lnk_convert_to_enquiry");
+        await AddLine(site, 0, "Gate Valve", "GV-50", "1");
+        site.Set("txt_lead_enquiry_no", "OWN-" + id); site.Set("txt_lead_enquirydate", Today);
+        await site.Post("btnSubmit1");
+        Assert.Equal("Record successfully converted Lead to Enquiry.", site.Text("lblInsert1"));
+
+        // On a quotation form with a line of its own, the enquiry goes to a quotation with its line and employee.
+        using var form = await Site.SignIn(Page + "?type=Leads&e=q");
+        await EnquiryQuotationTests.AddLine(form, 0, "1", "1", "1");
+        async Task Post(string? button, string? target = null, string argument = "") { form.Form.Remove("ddl_emplyee_list"); await form.Post(button, target, argument); }
+        async Task Find() { await Post("btnShow"); form.Set("ddl_search_value", "1"); form.Set("txt_search", $"Own {id} E"); await Post(null, "txt_search"); }
+        await Find();
+        await Post(null, "gvShowModelDetails$ctl02$lnk_convert_enquiry_to_quotation");
+        Assert.Equal("Gate Valve", form.Form["gv_add_multiple_product$ctl03$ddl_product_name_gv_mul"]);
+        var chosen = Regex.Matches(Regex.Match(form.Html, "id=\"ddl_emplyee_list\">.*?</select>", RegexOptions.Singleline).Value, "selected=\"selected\" value=\"(\\w+)\"");
+        Assert.Equal("E0010", string.Join(",", chosen.Select(m => m.Groups[1].Value)));
+
+        // Its row is edited with the customer picker left on -Select- and Admin User added.
+        await Find();
+        await Post(null, "gvShowModelDetails", "Edit$0");
+        form.Form["gvShowModelDetails$ctl02$ddl_enquiry_employee_update$0"] = "E001";
+        await Post(null, "gvShowModelDetails$ctl02$ctl00");
+        Assert.Equal("Record Updated successfully.", form.Text("lbl_delete_up_enq_mag"));
+        Assert.Equal(1, Scalar($"select count(*) from Add_Multiple_ECode a join EnquiryMaster e on e.Rowid = a.Rowid where e.enq_quo_no = 'OWN-{id}' and a.ECode = 'E001'"));
     }
 
     [Fact]

@@ -466,7 +466,7 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page, System.Web.Sessio
             {
                 lbl_cust_name_enquiry.Visible = false;
                 bind_customer_list_dropdown(cust_list_enquiry);
-                cust_list_enquiry.Items.Insert(0, "-Select-");
+                cust_list_enquiry.Items.Insert(0, new ListItem("-Select-", "0"));
 
             }
             else
@@ -569,12 +569,12 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page, System.Web.Sessio
                 Label lbl_cust_name_edit = (Label)row.Cells[0].FindControl("lbl_cust_name_enquiry");
                 // A CID of "0" means the enquiry has no linked customer yet. The name then comes
                 // from the customer picked in the dropdown. If the dropdown still shows the
-                // inserted "-Select-" item (its value is that text), no customer is taken and the
-                // empty name keeps the enquiry's customer.
+                // inserted "-Select-" item (value "0"), no customer is taken and the empty name
+                // keeps the enquiry's customer.
                 if (lbl_cust_cid_edit.Text == "0")
                 {
                     DropDownList cust_list_enquiry_update = (DropDownList)row.Cells[0].FindControl("ddl_update_customer_to_Enquiry");
-                    if (cust_list_enquiry_update.SelectedValue != "-Select-")
+                    if (cust_list_enquiry_update.SelectedValue != "0")
                     {
                         cust_cid = Convert.ToInt32(cust_list_enquiry_update.SelectedValue);
                         // This query is built by string concatenation, unlike the parameterised

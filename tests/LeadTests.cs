@@ -149,13 +149,11 @@ public class LeadTests
         Assert.Equal(0, Scalar(codes + "'E002'"));
     }
 
-    /// <summary>Adds Zoya Khan, whose code E0010 holds Admin User's E001, to the company's employees.</summary>
-    static void AddZoya() => Db.Scalar("insert into EmployeeMaster (user_id, EName, ECode, Type) select 1, 'Zoya Khan', 'E0010', 'E' where not exists (select 1 from EmployeeMaster where ECode = 'E0010')");
 
     [Fact]
     public async Task A_lead_edit_matches_employees_by_their_whole_code()
     {
-        AddZoya();
+        Records.EmployeeE0010();
         var name = "Code lead " + Id();
         using var site = await Site.SignIn(Page + "?type=Leads");
         await AddLead(site, name, "Pune", "1", "Hot", "E0010");
@@ -302,7 +300,7 @@ public class LeadTests
     [Fact]
     public async Task An_enquiry_from_a_lead_goes_to_a_quotation_and_is_edited_with_its_own_lines_and_employees()
     {
-        AddZoya();
+        Records.EmployeeE0010();
         var id = Id();
         using var site = await Site.SignIn(Page + "?type=Leads");
         await AddLead(site, $"Own {id} E", "Pune", "1", "Hot", "E0010");

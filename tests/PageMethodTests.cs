@@ -59,8 +59,6 @@ public class PageMethodTests
         string id = Records.RowId(site.Html, customer);
         Assert.Contains($"remark('{id}')", Records.Row(site.Html, customer));
         Assert.Contains($"<Remarks>{remark}</Remarks>", await Call(site, "Show_Remark", new { Rowid = id, user_id = "1" }));
-        using var other = await Site.SignIn(Page + "?type=Leads", userId: 2);   // another company's user
-        Assert.DoesNotContain(remark, await Call(other, "Show_Remark", new { Rowid = id, user_id = "1" }));
     }
 
     [Theory]

@@ -102,7 +102,7 @@ public partial class Admin_EnquiryMaster : System.Web.UI.Page
                         EmpCodes = EmpCodes + "'" + sql_text(show_EmpCode) + "',";
                         EmpCodes = EmpCodes.TrimEnd(',');
                     }
-                    
+
                     if (from_date_lead == "" || todate_lead == "")
                     {
                        // All records from Begining

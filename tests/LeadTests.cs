@@ -149,7 +149,6 @@ public class LeadTests
         Assert.Equal(0, Scalar(codes + "'E002'"));
     }
 
-
     [Fact]
     public async Task A_lead_edit_matches_employees_by_their_whole_code()
     {
